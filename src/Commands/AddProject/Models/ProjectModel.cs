@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace BrataVan.Commands.AddProject.Models
+{
+    /// <summary>
+    /// One material line under a service as sent to the web service: consumption per unit of work
+    /// and the unit price.
+    /// </summary>
+    public class ProjectMaterials
+    {
+        public string _id { get; set; }
+        public string Code { get; set; }
+        public double ConsumptionInProject { get; set; }
+        public double PriceInProject { get; set; }
+    }
+
+    /// <summary>
+    /// One main work row as sent; PriceInProject carries the row's work cost, Materials its child
+    /// rows.
+    /// </summary>
+    public class ProjectServices
+    {
+        public string _id { get; set; } 
+        public string Code { get; set; }
+        public double PriceInProject { get; set; }
+        public List<ProjectMaterials> Materials { get; set; }
+    }
+}

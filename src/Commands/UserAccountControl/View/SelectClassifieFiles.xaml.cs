@@ -1,0 +1,89 @@
+using BrataVan.Properties;
+using BrataVan.Utils.UI;
+using Microsoft.Win32;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace BrataVan.Commands.UserAccountControl.View
+{
+   public partial class SelectClassifieFiles : Window
+   {
+      public string WindowTitle { get; set; }
+
+      /// <summary>
+      /// Per-file status labels are filled from the saved paths before the title is set, so they
+      /// show the stored state as soon as the window opens.
+      /// </summary>
+      public SelectClassifieFiles()
+      {
+         InitializeComponent();
+
+         SetCheckBoxStates();
+
+         DataContext = this;
+
+         WindowTitle = LanguageManager.GetMessageByLanguage(
+             "Виберіть файли класифікаторів",
+             "Select local classifier files"
+         );
+      }
+
+      /// <summary>
+      /// Each label reflects one stored path: service, material and budget, in that order.
+      /// </summary>
+      private void SetCheckBoxStates()
+      {
+         // Визначення стану файлу для Service
+         SetCheckBoxState(
+             ServiceStatusLabel,
+             Settings.Default.ClassifierServiceFilePath);
+
+         // Визначення стану файлу для Material
+         SetCheckBoxState(
+             MaterialStatusLabel,
+             Settings.Default.ClassifierMaterialFilePath);
+
+         // Визначення стану файлу для Budget
+         SetCheckBoxState(
+             BudgetStatusLabel,
+             Settings.Default.ClassifierBudgetFilePath);
+      }
+
+      // Обробник для кнопки Вибрати
+      private void ContinueButton_Click(object sender, RoutedEventArgs e)
+      {
+         // Зберегти шляхи до файлів класифікаторів
+         Settings.Default.Save();
+
+         // Save runs before Close, so paths stored in settings persist even if the window is
+         // closed this way.
+         Close();
+      }
+
+      private string OfflineClassifier_Click(object sender, RoutedEventArgs e)
+      {
+         // Open a file dialog to select the local classifier file
+         OpenFileDialog fileDialog = new OpenFileDialog();
+         // JSON comes first in the filter, so the dialog opens showing only .json files; "All
+         // Files" is the fallback.
+         fileDialog.Filter = "Classifier Files (*.json)|*.json|All Files (*.*)|*.*";
+         fileDialog.Title = "Select Local Classifier File";
+
+         // If the user selects a file and clicks OK
+         if (fileDialog.ShowDialog() == true)
+         {
+            // Calculate the file path of the selected file
+            string filePath = fileDialog.FileName;
+
+            // Display the selected file path in a message box
+            MessageBox.Show("Selected File: " + filePath, "Local Classifier File Selected", MessageBoxButton.OK, MessageBoxImage.Information);
+
+            // Return the selected file path
+            return filePath;
+         }
+
+         // Null means the user cancelled, so callers must check for it before storing a path.
+         return null;
+      }
+   }
+}
