@@ -10,7 +10,6 @@ using BrataVan.Commands.CountAllWorks.Models;
 using BrataVan.Commands.UserAccountControl.View;
 using BrataVan.Filters;
 using BrataVan.Models;
-using BrataVan.Models.Classifier;
 using BrataVan.Services.Classifier;
 using BrataVan.Services.Parameters;
 using BrataVan.Utils;
@@ -84,10 +83,10 @@ namespace BrataVan.Commands.CountAllMaterialAndWork
                 }
 
                 // Отримуємо елементи спочатку для робіт
-                var elements = FilterMulticategory.GetElementsFromMulticategories(StaticProjectParameters.cpvWorkCodeGUID);
+                var classifiedElements = FilterMulticategory.GetElementsFromMulticategories(StaticProjectParameters.cpvWorkCodeGUID);
 
                 //Відміна комманди якщо в моделі немає елементів з класифікацією
-                if (elements == null || elements.Count == 0)
+                if (classifiedElements == null || classifiedElements.Count == 0)
                 {
                     string retErrorMessage = LanguageManager.GetMessageByLanguage("Помилка з даними", "Data error");
                     string retErrorMessege = LanguageManager.GetMessageByLanguage("Щоб виконати дану команду, елементи в моделі повинні бути класифіковані.", "To run this command, the elements in the model must be classified.");
@@ -112,7 +111,7 @@ namespace BrataVan.Commands.CountAllMaterialAndWork
                 #endregion
                 // Work and material rows are built first from both data sets, then regrouped
                 // together with the material classifier into the table rows.
-                var allElements = ElementWorkAndMaterials.GetAllElements(ElementUtilsService.GetAllElements(elements, dataServices, dataMaterials),dataMaterials);
+                var allElements = ElementWorkAndMaterials.GetAllElements(ElementUtilsService.GetAllElements(classifiedElements, dataServices, dataMaterials),dataMaterials);
 
                 // Отримуємо поточний процес
                 var proc = Process.GetCurrentProcess();

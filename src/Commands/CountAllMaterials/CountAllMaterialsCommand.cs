@@ -12,7 +12,7 @@ using System.Diagnostics;
 using System.Windows.Interop;
 using BrataVan.Utils.UI;
 using BrataVan.Commands.UserAccountControl.View;
-using BrataVan.Properties;
+using Settings = BrataVan.Properties.Settings;
 
 namespace BrataVan.Commands.CountAllMaterials
 {

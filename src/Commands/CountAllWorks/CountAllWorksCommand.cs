@@ -9,7 +9,7 @@ using BrataVan.Commands.CountAllWorks.Views;
 using BrataVan.Commands.UserAccountControl.View;
 using BrataVan.Filters;
 using BrataVan.Models;
-using BrataVan.Properties;
+using Settings = BrataVan.Properties.Settings;
 using BrataVan.Services.Parameters;
 using BrataVan.Utils;
 using BrataVan.Utils.UI;

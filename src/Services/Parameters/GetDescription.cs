@@ -1,19 +1,7 @@
 using System;
 using System.Text;
 using BrataVan.Commands.ClassifierMaterial.Model;
-using BrataVan.Commands.ClassifierMaterialCoatings.Model;
-using BrataVan.Commands.ClassifierMaterialConcreate.Model;
-using BrataVan.Commands.ClassifierMaterialMetall.Model;
-using BrataVan.Commands.ClassifierMaterialMetalMesh.Model;
-using BrataVan.Commands.ClassifierMaterialReinforcements.Model;
-using BrataVan.Commands.ClassifierOtherGroup.Model;
-using BrataVan.Commands.ClassifierMaterialWood.Model;
-using BrataVan.Commands.ClassifierServiceGroup.Model;
-using BrataVan.Commands.ClassifierTypeElement.Model;
 using BrataVan.Commands.ClassifierWork.Model;
-using BrataVan.Commands.ClassifierWorkOther.Model;
-using BrataVan.Commands.ClassifierWorkRepair.Model;
-using BrataVan.Models;
 using ModelCpvClassifier = BrataVan.Models.ModelCpvClassifier;
 
 namespace BrataVan.Services.Parameters

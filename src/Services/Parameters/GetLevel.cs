@@ -1,5 +1,4 @@
 using System.Linq;
-using BrataVan.Models;
 using BrataVan.Utils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using BrataVan.Commands.CountAllWorks.Models;
 using BrataVan.Models;
-using BrataVan.Properties;
+using Settings = BrataVan.Properties.Settings;
 using BrataVan.Utils;
 using Newtonsoft.Json;
 using System;

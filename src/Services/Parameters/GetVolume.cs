@@ -3,17 +3,13 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
-using BrataVan.Commands.Parameters;
 using BrataVan.Commands.UserParameters.Models;
 using BrataVan.Models;
-using BrataVan.Properties;
+using Settings = BrataVan.Properties.Settings;
 using BrataVan.Utils;
-using BrataVan.Utils.Base;
 using BrataVan.Utils.Convert;
 using BrataVan.Utils.DataManagement;
 using BrataVan.Utils.UI;
-using BrataVan.ViewModels;
-using BrataVan.ViewModels.Base;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -953,14 +949,8 @@ namespace BrataVan.Services.Parameters
                 }
                 else if (baseLevelValue >= 0 && topLevelValue <= 0)
                 {
-                    // This is the elevation difference minus the base offset.
-                    double absBaseLevel = elevationDifference - baseLevelValue;
-                    // This is the elevation difference minus the absolute top offset.
-                    double absTopLevel = elevationDifference - Math.Abs(topLevelValue);
-
-                    // The two partial values are added, so the elevation difference is counted
-                    // twice.
-                    return UnitUtils.ConvertFromInternalUnits(absBaseLevel + absTopLevel, UnitTypeId.Meters);
+                    // Example: a 12 ft gap with base +1 and top −2 gives 9 ft.
+                    return UnitUtils.ConvertFromInternalUnits(elevationDifference - baseLevelValue - Math.Abs(topLevelValue), UnitTypeId.Meters);
                 }
             }
             // This is reached only when the offset checks above leave no case matched, which the ≥

@@ -3,7 +3,6 @@ using BrataVan.Commands.CountAllMaterialAndWork.Model;
 using BrataVan.Commands.CountAllWorks.Models;
 using BrataVan.Models;
 using BrataVan.Services.Parameters;
-using BrataVan.Utils;
 using BrataVan.Utils.UI;
 using System;
 using System.Collections.Generic;

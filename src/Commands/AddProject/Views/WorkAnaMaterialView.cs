@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using BrataVan.Commands.AddProject.Models;
 using BrataVan.Commands.CountAllMaterialAndWork.Model;
 using BrataVan.Commands.CountAllWorks.Models;
-using BrataVan.Commands.UserAccountControl.Model;
 using BrataVan.Filters;
 using BrataVan.Models;
 using BrataVan.Utils;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using BrataVan.Commands.ClassifierOnline.Model;
 using BrataVan.Utils.UI;
 using Newtonsoft.Json;
 

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using BrataVan.Commands.ClassifierWork.Model;
-using BrataVan.Properties;
 using BrataVan.Services.Google;
 using BrataVan.Utils.UI;
 using WpfApplication = System.Windows.Application;

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using BrataVan.Commands.ClassifierWork.Model;
 using BrataVan.Commands.UserAccountControl.Model;
 using BrataVan.Models;
-using BrataVan.Properties;
+using Settings = BrataVan.Properties.Settings;
 using BrataVan.Services.Classifier;
 using BrataVan.Services.Parameters;
 using BrataVan.Utils;

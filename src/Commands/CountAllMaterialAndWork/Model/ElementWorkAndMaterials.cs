@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BrataVan.Commands.CountAllWorks.Models;
-using BrataVan.Commands.CountAllWorks.ViewModels;
 using BrataVan.Models;
 using BrataVan.Services.Parameters;
 using BrataVan.Utils.UI;

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.Exceptions;
 using BrataVan.Commands.CountAllWorks.Models;
-using BrataVan.Filters;
 using BrataVan.Models;
-using BrataVan.Models.Classifier;
 using BrataVan.Services.Classifier;
 using BrataVan.Services.Parameters;
-using BrataVan.Utils;
 using BrataVan.Utils.UI;
 
 namespace BrataVan.Commands.CountAllMaterials.Models

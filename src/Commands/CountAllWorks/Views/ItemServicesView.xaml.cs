@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using ComboBox = System.Windows.Controls.ComboBox;
 using System.Windows.Input;
 
 namespace BrataVan.Commands.CountAllWorks.Views

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using Newtonsoft.Json;
 using BrataVan.Commands.UserAccountControl.Model;
-using BrataVan.Utils;
 
 namespace BrataVan.Commands.UserAccountControl.View
 {

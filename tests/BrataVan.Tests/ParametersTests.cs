@@ -1,0 +1,139 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using BrataVan.Filters;
+using BrataVan.Models;
+using BrataVan.Properties;
+using BrataVan.Services.Parameters;
+using Xunit;
+
+namespace BrataVan.Tests
+{
+    public class ParametersTests
+    {
+        private const double Foot = 0.3048;
+
+        [Fact]
+        public void ColumnLengthBetweenTwoLevelsCountsBothOffsets()
+        {
+            var model = new TestModel();
+            var level1 = model.Add(new Level { Name = "L1", Elevation = 0 });
+            var level2 = model.Add(new Level { Name = "L2", Elevation = 12 });
+            var column = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralColumns);
+            column.AddParameter(TestModel.Id(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, level1.Id));
+            column.AddParameter(TestModel.Id(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, level2.Id));
+            column.AddParameter(TestModel.Number(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, 1));
+            column.AddParameter(TestModel.Number(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, -2));
+
+            // From 1 ft above L1 to 2 ft below L2.
+            Assert.Equal(9 * Foot, GetVolume.GetColumnLength(column), 6);
+        }
+
+        [Fact]
+        public void PileLengthIsTheDistanceBetweenItsOffsets()
+        {
+            var model = new TestModel();
+            var pile = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralFoundation);
+            pile.AddParameter(TestModel.Number(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, -10));
+            pile.AddParameter(TestModel.Number(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, -2));
+
+            Assert.Equal(8 * Foot, GetVolume.GetPileLength(pile), 6);
+        }
+
+        [Fact]
+        public void GeometryVolumeAddsPositiveSolidsOfElementAndSymbol()
+        {
+            var model = new TestModel();
+            var element = model.Add(new FamilyInstance(), BuiltInCategory.OST_GenericModel);
+            var symbolGeometry = new GeometryElement(new GeometryObject[] { new Solid { Volume = 2 }, new Solid { Volume = 0 } });
+            element.Geometry = new GeometryElement(new GeometryObject[] { new Solid { Volume = 3 }, new GeometryInstance(symbolGeometry) });
+
+            Assert.Equal(5, GetVolume.GetElementVolumeFromGeometry(element), 6);
+        }
+
+        [Theory]
+        [InlineData("UAH", "BankCurrency", "USD", 10, 415)]
+        [InlineData("UAH", "UserCurrency", "EUR", 10, 450)]
+        [InlineData("USD", "BankCurrency", "UAH", 415, 10)]
+        [InlineData("EUR", "UserCurrency", "USD", 11, 10)]
+        [InlineData("EUR", "BankCurrency", "EUR", 7.777, 7.78)]
+        [InlineData("GBP", "BankCurrency", "UAH", 10, 0)]
+        public void PriceIsConvertedToTheUserCurrencyWithTheChosenRates(string userCurrency, string rateSource, string currency, double price, double expected)
+        {
+            Settings.Default.UserCurrency = userCurrency;
+            Settings.Default.CurrentRateBankOrUser = rateSource;
+            Settings.Default.CurrentRateBankUAHtoUSD = 41.5;
+            Settings.Default.CurrentRateUserUAHtoEUR = 45;
+            Settings.Default.CurrentRateBankUSDtoUAH = 41.5;
+            Settings.Default.CurrentRateUserEURtoUSD = 1.1;
+
+            var item = new ModelCpvClassifier { Price = price, Currency = currency };
+
+            Assert.Equal(expected, GetPrice.CurrentCurrency(item), 6);
+        }
+
+        [Fact]
+        public void BudgetPriceWinsWhenBudgetClassifierIsOn()
+        {
+            Settings.Default.UserCurrency = "USD";
+            Settings.Default.CurrencyExchangeRate = 40;
+            var material = new ModelCpvClassifier.MaterialsForService { Price = 80, CompanyPriceUAH = 400 };
+
+            Settings.Default.BudgetClassifier = true;
+            Assert.Equal(10, GetPrice.CurrentCurrencyBudget(material));
+            Settings.Default.BudgetClassifier = false;
+            Assert.Equal(2, GetPrice.CurrentCurrencyBudget(material));
+            Settings.Default.UserCurrency = "UAH";
+        }
+
+#pragma warning disable CS0612
+        [Fact]
+        public void CpvCodeIsReadFromTheInstanceThenFromItsType()
+        {
+            var model = new TestModel();
+            var guid = StaticProjectParameters.cpvWorkCodeGUID;
+            var wallType = model.Add(new WallType { Kind = WallKind.Basic });
+            wallType.AddParameter(TestModel.Text(guid, "45262311-4"));
+            wallType.AddParameter(new Parameter("Assembly Code", StorageType.String, "B2010", BuiltInParameter.UNIFORMAT_CODE));
+            var wall = model.Add(new Wall { TypeId = wallType.Id, WallType = wallType }, BuiltInCategory.OST_Walls);
+            var instanceCode = wall.AddParameter(TestModel.Text(guid, "45262210-6"));
+
+            Assert.Equal("45262210-6", GetCpvCode.GetParameterValueTypeOrInstance(wall, guid));
+            instanceCode.Set("  ");
+            Assert.Equal("45262311-4", GetCpvCode.GetParameterValueTypeOrInstance(wall, guid));
+        }
+#pragma warning restore CS0612
+
+        [Fact]
+        public void WallLevelIsItsTopConstraintElseItsBaseLevel()
+        {
+            var model = new TestModel();
+            var level1 = model.Add(new Level { Name = "Level 1", Elevation = 0 });
+            var level2 = model.Add(new Level { Name = "Level 2", Elevation = 10 });
+            var wall = model.Add(new Wall { LevelId = level1.Id }, BuiltInCategory.OST_Walls);
+            wall.AddParameter(TestModel.Id(BuiltInParameter.WALL_HEIGHT_TYPE, level2.Id));
+
+            Assert.Equal("Level 2", GetLevel.GetLevelNameFromElement(wall));
+            var unconnected = model.Add(new Wall { LevelId = level1.Id }, BuiltInCategory.OST_Walls);
+            unconnected.AddParameter(TestModel.Id(BuiltInParameter.WALL_HEIGHT_TYPE, ElementId.InvalidElementId));
+            Assert.Equal("Level 1", GetLevel.GetLevelNameFromElement(unconnected));
+        }
+
+        [Fact]
+        public void MulticategoryFilterKeepsClassifiedInstancesOnly()
+        {
+            var model = new TestModel();
+            var guid = StaticProjectParameters.cpvMaterialCodeGUID;
+            var floorType = model.Add(new FloorType());
+            floorType.AddParameter(TestModel.Text(guid, "44111000-1"));
+            var floor = model.Add(new Floor { TypeId = floorType.Id }, BuiltInCategory.OST_Floors);
+            var beam = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralFraming);
+            beam.AddParameter(TestModel.Text(guid, "44212000-5"));
+            var empty = model.Add(new FamilyInstance(), BuiltInCategory.OST_GenericModel);
+            empty.AddParameter(TestModel.Text(guid, ""));
+
+            var found = FilterMulticategory.GetElementsFromMulticategories(guid);
+
+            Assert.Equal(new[] { floor.Id, beam.Id }, found.Select(e => e.Id));
+        }
+    }
+}
