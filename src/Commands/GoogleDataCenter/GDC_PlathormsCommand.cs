@@ -29,7 +29,7 @@ namespace BrataVan.Commands.GoogleDataCenter
             // RevitManager must hold the command data before any code below reads
             // RevitManager.Document.
             RevitManager.CommandData = commandData;
-            string _jFILE_ClassificationOfMaterialPlatforms = @"C:\Users\user\Desktop\SynologyDrive\02_GALTARIX\01_PLUGINS\01_BrataVan\02_Work\00_Code\GALTARIX\BrataVan\Commands\GoogleDataCenter\Data\ClassificationOfMaterialPlatforms.json";
+            string _jFILE_ClassificationOfMaterialPlatforms = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(GDC_PlathormsCommand).Assembly.Location), "Commands", "GoogleDataCenter", "Data", "ClassificationOfMaterialPlatforms.json");
             var classifierDataService = new ClassifierDataService();
             var classifierData = classifierDataService.GetClassifierFromFile(_jFILE_ClassificationOfMaterialPlatforms);
 
