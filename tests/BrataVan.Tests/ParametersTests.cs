@@ -135,5 +135,44 @@ namespace BrataVan.Tests
 
             Assert.Equal(new[] { floor.Id, beam.Id }, found.Select(e => e.Id));
         }
+
+#pragma warning disable CS0612
+        [Fact]
+        public void PieceConsumptionWithoutWorkFollowsTheFamilyParameter()
+        {
+            var model = new TestModel();
+            var wall = model.Add(new Wall(), BuiltInCategory.OST_Walls);
+            wall.AddParameter(TestModel.Text(StaticProjectParameters.cpvWorkCodeGUID, "45262500-6"));
+            wall.AddParameter(new Parameter("Area", StorageType.Double, 20.0, BuiltInParameter.HOST_AREA_COMPUTED));
+            wall.AddParameter(new Parameter("Volume", StorageType.Double, 5.0, BuiltInParameter.HOST_VOLUME_COMPUTED));
+            // The work is not in the service list, so the piece material's consumption follows the
+            // parameter chosen for the family.
+            Settings.Default.SerializedClassifierService = @"{""data"":[{""Code"":""45111200-0"",""Unit"":""m3""}]}";
+            var brick = new ModelCpvClassifier { Unit = "pcs", ConsumptionPer1m2 = 52, ConsumptionPer1m3 = 400 };
+
+            Settings.Default.FamilyParameterName = "Area";
+            Assert.Equal(52, GetUnit.GetMaterialPerUnitFromClassifier(wall, brick));
+            Settings.Default.FamilyParameterName = "Volume";
+            Assert.Equal(400, GetUnit.GetMaterialPerUnitFromClassifier(wall, brick));
+            Settings.Default.FamilyParameterName = "Comments";
+            Assert.Equal(1, GetUnit.GetMaterialPerUnitFromClassifier(wall, brick));
+        }
+#pragma warning restore CS0612
+
+        [Fact]
+        public void ParameterPickerListsTheNumberParametersOfInstanceAndType()
+        {
+            var model = new TestModel();
+            var symbol = model.Add(new FamilySymbol());
+            symbol.AddParameter(new Parameter("Width", StorageType.Double, 0.5));
+            symbol.AddParameter(new Parameter("Type Mark", StorageType.String, "A"));
+            var column = model.Add(new FamilyInstance { Name = "Column 400", TypeId = symbol.Id, Symbol = symbol }, BuiltInCategory.OST_Columns);
+            column.AddParameter(new Parameter("Length", StorageType.Double, 3.0));
+
+            var entries = new ElementParameterService().GetDoubleParametersFromFamily(column, new ModelCpvClassifier { Unit = "m", DescriptionEN = "Column" });
+
+            Assert.Equal(new[] { "Length", "Width" }, entries.Select(e => e.ParameterName));
+            Assert.All(entries, e => Assert.Equal(("Column 400", "m", "Column"), (e.FamilyName, e.NeedCpvUnit, e.NeedCpvDescripton)));
+        }
     }
 }
