@@ -53,8 +53,8 @@ public partial class SelectСustomParameter : Window
 	public void SkipElement_Click(object sender, RoutedEventArgs e)
 	{
 		var button = sender as Button;
-		// Sender is the Skip button, so the name recorded here is its caption "Skip"; changing the
-		// caption changes what is stored and remembered.
+		// Sender is the Skip button, so the name recorded here is its caption "Skip element", the
+		// name GetVolume skips on; changing the caption changes what is stored and remembered.
 		if (button?.Content is string parameterName)
 		{
 			// Save custom parameter

@@ -100,7 +100,7 @@ namespace BrataVan.Commands.AddProject.Views
 			var project = new ProjectModel
 			{
 				Title = NameProjectTextBox.Text,
-				Materials = new List<ProjectMaterial>(),
+				Materials = new List<ProjectMaterials>(),
 				Services = new List<ProjectServices>()
 			};
 

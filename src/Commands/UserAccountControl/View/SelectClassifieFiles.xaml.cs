@@ -1,6 +1,7 @@
 using BrataVan.Properties;
 using BrataVan.Utils.UI;
 using Microsoft.Win32;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -20,12 +21,12 @@ namespace BrataVan.Commands.UserAccountControl.View
 
          SetCheckBoxStates();
 
-         DataContext = this;
-
          WindowTitle = LanguageManager.GetMessageByLanguage(
              "Виберіть файли класифікаторів",
              "Select local classifier files"
          );
+
+         DataContext = this;
       }
 
       /// <summary>
@@ -47,6 +48,56 @@ namespace BrataVan.Commands.UserAccountControl.View
          SetCheckBoxState(
              BudgetStatusLabel,
              Settings.Default.ClassifierBudgetFilePath);
+      }
+
+      /// <summary>
+      /// The label says whether the stored file is there; an empty or missing path counts as not
+      /// found.
+      /// </summary>
+      private void SetCheckBoxState(TextBlock statusLabel, string filePath)
+      {
+         if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
+         {
+            statusLabel.Text = LanguageManager.GetMessageByLanguage("Файл знайдено: ", "File found: ") + filePath;
+         }
+         else
+         {
+            statusLabel.Text = LanguageManager.GetMessageByLanguage("Файл не вибрано або не знайдено", "File not selected or not found");
+         }
+      }
+
+      // Each button stores the chosen path in its own setting; a cancelled dialog keeps the old one.
+      private void SelectServiceFile_Click(object sender, RoutedEventArgs e)
+      {
+         string filePath = OfflineClassifier_Click(sender, e);
+         if (filePath != null)
+         {
+            Settings.Default.ClassifierServiceFilePath = filePath;
+            Settings.Default.Save();
+         }
+         SetCheckBoxState(ServiceStatusLabel, Settings.Default.ClassifierServiceFilePath);
+      }
+
+      private void SelectMaterialFile_Click(object sender, RoutedEventArgs e)
+      {
+         string filePath = OfflineClassifier_Click(sender, e);
+         if (filePath != null)
+         {
+            Settings.Default.ClassifierMaterialFilePath = filePath;
+            Settings.Default.Save();
+         }
+         SetCheckBoxState(MaterialStatusLabel, Settings.Default.ClassifierMaterialFilePath);
+      }
+
+      private void SelectBudgetFile_Click(object sender, RoutedEventArgs e)
+      {
+         string filePath = OfflineClassifier_Click(sender, e);
+         if (filePath != null)
+         {
+            Settings.Default.ClassifierBudgetFilePath = filePath;
+            Settings.Default.Save();
+         }
+         SetCheckBoxState(BudgetStatusLabel, Settings.Default.ClassifierBudgetFilePath);
       }
 
       // Обробник для кнопки Вибрати

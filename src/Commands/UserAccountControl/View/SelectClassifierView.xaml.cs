@@ -13,6 +13,7 @@ namespace BrataVan.Commands.UserAccountControl.View
 
          WindowTitle = LanguageManager.GetMessageByLanguage("Додайте URL-адресу класифікаторів із Google Таблиць",
             "Add the URL of classifiers from Google Sheets");
+         DataContext = this;
 
          // Fields are prefilled from settings, so pressing Continue without edits keeps the saved
          // links.

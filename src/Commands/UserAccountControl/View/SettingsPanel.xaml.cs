@@ -2,6 +2,7 @@ using BrataVan.Commands.UserAccountControl.Utils;
 using BrataVan.Commands.UserParameters.Models;
 using BrataVan.Properties;
 using BrataVan.Utils;
+using BrataVan.Utils.DataManagement;
 using BrataVan.Utils.UI;
 using System;
 using System.Collections.Generic;
@@ -103,7 +104,6 @@ namespace BrataVan.Commands.UserAccountControl.View
         {
             InitializeComponent();
             SetInstalerVersion();
-            DataContext = this;
             _currencyConverter = new CurrencyConverter(this);
             CurrencyExchangeRate = Settings.Default.CurrencyExchangeRate;
             SelectedLanguage = Properties.Settings.Default.ClassifierLanguage;
@@ -143,6 +143,7 @@ namespace BrataVan.Commands.UserAccountControl.View
             ToolTipForBuferClassifier = LanguageManager.GetMessageByLanguage(
                 "Використання буферизації даних класифікатора для прискорення обробки програми>",
                 "Use of classifier data buffering to speed up program processing");
+            DataContext = this;
         }
         /// <summary>
         /// Needs InitializeComponent to have run first, because curentVersion comes from the XAML.
@@ -317,11 +318,11 @@ namespace BrataVan.Commands.UserAccountControl.View
             }
         }
         /// <summary>
-        /// Opened modeless with a new empty list, so this panel stays usable while it is open.
+        /// Opened modeless with the stored choices, so this panel stays usable while it is open.
         /// </summary>
         private void FamiliesParameters_Click(object sender, RoutedEventArgs e)
         {
-            List<SelectedParameterForFamily> selectedParameterForFamilies = new List<SelectedParameterForFamily>();
+            List<SelectedParameterForFamily> selectedParameterForFamilies = DataManager.LoadSelectedParameters();
             UserCustomParameterView parameterView = new UserCustomParameterView(selectedParameterForFamilies);
             parameterView.Show();
             OnPropertyChanged(nameof(CurrentUrlClassifierServer));
