@@ -1,6 +1,6 @@
 // Stand-in for Autodesk's Revit API (the host program). It holds only the types and members that
 // BrataVan calls, written from those calls. ButtonData is the only type here that names a WPF
-// type (ImageSource); RibbonPanel, RibbonItem and RibbonItemData name none, so they load without WPF.
+// type (ImageSource); RibbonItem and RibbonItemData name none, so they load without WPF.
 
 using System.Collections.Generic;
 using System.Windows.Media;
@@ -17,7 +17,7 @@ namespace Autodesk.Revit.UI
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {
-            var item = new RibbonItem(itemData.Name, itemData.Text);
+            var item = new RibbonItem(itemData.Name, itemData.Text) { ClassName = (itemData as ButtonData)?.ClassName };
             items.Add(item);
             return item;
         }
@@ -30,6 +30,8 @@ namespace Autodesk.Revit.UI
         public RibbonItem(string name, string itemText) { Name = name; ItemText = itemText; }
         public string Name { get; }
         public string ItemText { get; }
+        /// <summary>The command class of a button, so that a host can list it.</summary>
+        public string ClassName { get; set; }
     }
 
     public abstract class RibbonItemData

@@ -311,6 +311,8 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                 }
 
                 var errorEmptyParameterInElementMessages = new List<string>();
+                using var transaction = new Autodesk.Revit.DB.Transaction(RevitManager.Document, "Classification");
+                transaction.Start();
                 foreach (var elementId in selectedElementIDs)
                 {
                     var element = RevitManager.Document.GetElement(elementId);
@@ -342,6 +344,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                         GetCpvCode.SetParameterValueTypeAndInstance(element, StaticProjectParameters.cpvMaterialDescriptionGUID, classifierMaterialElement.DescriptionUA);
                     }
                 }
+                transaction.Commit();
                 RevitManager.Document.Save();
 
                 if (errorEmptyParameterInElementMessages.Count == 0)

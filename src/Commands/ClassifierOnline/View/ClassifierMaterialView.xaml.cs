@@ -145,6 +145,8 @@ namespace BrataVan.Commands.ClassifierOnline.View
                 }
 
                 List<string> errors = new List<string>();
+                using var transaction = new Autodesk.Revit.DB.Transaction(RevitManager.Document, "Classification");
+                transaction.Start();
                 foreach (var id in selectedIdsCollection)
                 {
                     Autodesk.Revit.DB.Element selectedElement = RevitManager.Document.GetElement(id);
@@ -180,6 +182,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
                     }
                 }
                 // The document is saved even when some elements reported missing parameters.
+                transaction.Commit();
                 RevitManager.Document.Save();
 
                 if (errors.Count == 0) 

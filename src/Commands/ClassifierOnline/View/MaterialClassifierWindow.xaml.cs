@@ -28,7 +28,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
 
         private void LoadData()
         {
-            string jsonPath = @"C:\Users\jdoe\SynologyDrive\02_GALTARIX\01_PLUGINS\01_BrataVan\02_Work\01_Code\BrataVan\Content\Data\CpvLocalReserv.json";
+            string jsonPath = Path.Combine(Path.GetDirectoryName(typeof(MaterialClassifierWindow).Assembly.Location), "Content", "Data", "CpvLocalReserv.json");
 
             Data root = JsonConvert.DeserializeObject<Data>(File.ReadAllText(jsonPath));
 

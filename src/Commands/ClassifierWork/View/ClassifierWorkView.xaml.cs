@@ -362,6 +362,8 @@ namespace BrataVan.Commands.ClassifierWork.View
                 }
 
                 List<string> errorMessages = new List<string>();
+                using var transaction = new Autodesk.Revit.DB.Transaction(RevitManager.Document, "Classification");
+                transaction.Start();
                 foreach (var id in selection)
                 {
                     var element = RevitManager.Document.GetElement(id);
@@ -390,6 +392,7 @@ namespace BrataVan.Commands.ClassifierWork.View
                         GetCpvCode.SetParameterValueTypeAndInstance(element, StaticProjectParameters.cpvWorkDescriptionGUID, data.DescriptionUA);
                     }
                 }
+                transaction.Commit();
                 RevitManager.Document.Save();
 
                 if (errorMessages.Count == 0)
