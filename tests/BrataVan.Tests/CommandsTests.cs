@@ -36,5 +36,17 @@ namespace BrataVan.Tests
             Assert.Equal(Result.Cancelled, result);
             Assert.Empty(cutter.GetCopingIds());
         }
+
+        [Fact]
+        public void PickCommandSucceedsOnPickedElementsAndIsCancelledOnEscape()
+        {
+            var model = new TestModel();
+            var wall = model.Add(new Wall(), BuiltInCategory.OST_Walls);
+            model.UIDocument.Selection.QueuedPicks.Enqueue(new Reference(wall));
+            string message = null;
+
+            Assert.Equal(Result.Succeeded, new MoveElementsCommand().Execute(model.CommandData, ref message, new ElementSet()));
+            Assert.Equal(Result.Cancelled, new MoveElementsCommand().Execute(model.CommandData, ref message, new ElementSet()));
+        }
     }
 }
