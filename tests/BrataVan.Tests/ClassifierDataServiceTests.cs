@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Autodesk.Revit.DB;
+using BrataVan.Commands.AddProject.Models;
 using BrataVan.Commands.CountAllMaterialAndWork.Model;
 using BrataVan.Commands.CountAllWorks.Models;
 using BrataVan.Commands.GoogleDataCenter.Models;
@@ -198,6 +199,34 @@ namespace BrataVan.Tests
             Assert.Equal(40, table[2].Total);
             Assert.Equal(440, work.TotalCostWorkAndMaterials);
             Assert.Equal(110, work.PriceWorkAndMaterials);
+        }
+#pragma warning restore CS0612
+
+#pragma warning disable CS0612
+        [Fact]
+        public void ProjectRowsTakeNumberDescriptionAndPriceFromTheServiceClassifier()
+        {
+            Settings.Default.MainMaterials = false;
+            Settings.Default.UserCurrency = "UAH";
+            var model = new TestModel();
+            var rows = new List<ModelRevitElementForService>();
+            foreach (var (code, volume) in new[] { ("45262500-6", 2.5), ("45262500-6", 5.0), ("99999999-9", 1.0) })
+            {
+                var wall = model.Add(new Wall(), BuiltInCategory.OST_Walls);
+                wall.AddParameter(TestModel.Text(StaticProjectParameters.cpvWorkCodeGUID, code));
+                rows.Add(new ModelRevitElementForService { Element = wall, IdDB = "s1", VolumePerUnit = volume });
+            }
+            var services = new ModelElementJson { data = new List<ModelCpvClassifier>
+            {
+                new ModelCpvClassifier { _id = "s1", RowNumber = 7, Code = "45262500-6", DescriptionEN = "Masonry work", Unit = "m2", Price = 250, Currency = "UAH" }
+            } };
+
+            var table = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(rows, services);
+
+            var work = table.Single(r => r.Code == "45262500-6");
+            Assert.Equal(("7", "Masonry work", 7.5, 1875.0), (work.RowNumber, work.Description, work.Volume, work.Total));
+            Assert.Equal(1875, work.TotalCostWorkAndMaterials);
+            Assert.Contains(table, r => r.Code == "Add Code" && r.Total == 0);
         }
 #pragma warning restore CS0612
 

@@ -174,5 +174,17 @@ namespace BrataVan.Tests
             Assert.Equal(new[] { "Length", "Width" }, entries.Select(e => e.ParameterName));
             Assert.All(entries, e => Assert.Equal(("Column 400", "m", "Column"), (e.FamilyName, e.NeedCpvUnit, e.NeedCpvDescripton)));
         }
+
+        [Fact]
+        public void RebarMarkIsItsHostsMark()
+        {
+            var model = new TestModel();
+            var beam = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralFraming);
+            beam.AddParameter(new Parameter("Mark", StorageType.String, "B-12", BuiltInParameter.ALL_MODEL_MARK));
+            var rebar = model.Add(new Autodesk.Revit.DB.Structure.Rebar { HostId = beam.Id }, BuiltInCategory.OST_Rebar);
+
+            Assert.Equal("B-12", GetMark.GetElementMark(beam));
+            Assert.Equal("B-12", GetMark.GetElementMark(rebar));
+        }
     }
 }
