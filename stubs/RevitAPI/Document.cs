@@ -17,8 +17,6 @@ namespace Autodesk.Revit.DB
 
         public string PathName { get; set; } = "";
         public string Title { get; set; } = "";
-        /// <summary>How many times Save() was called.</summary>
-        public int SaveCount { get; private set; }
 
         internal IEnumerable<Element> Elements => elements;
 
@@ -53,7 +51,8 @@ namespace Autodesk.Revit.DB
             return GetElement(reference.ElementId);
         }
 
-        public void Save() => SaveCount++;
+        /// <summary>The stand-in keeps no file, so there is nothing to write.</summary>
+        public void Save() { }
     }
 
     public class Reference
