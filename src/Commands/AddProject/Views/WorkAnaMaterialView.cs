@@ -152,7 +152,7 @@ namespace BrataVan.Commands.AddProject.Views
 				var jsonContent = new StringContent(JsonConvert.SerializeObject(project), Encoding.UTF8, "application/json");
 
 				// Формування URL для POST-запиту
-				var url = new Uri("https://projects-api.example/api/v1/projects");
+				var url = new Uri(Properties.Settings.Default.ClassifierServerUrl.TrimEnd('/') + "/api/v1/projects");
 
 				// Виконання POST-запиту
 				var response = await client.PostAsync(url, jsonContent);

@@ -521,7 +521,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
                     // The item's _id forms the last path segment of the delete request, sent with
                     // the stored token as a Bearer header.
-                    var response = await client.DeleteAsync($"https://classifier-backend.example/api/v1/material/{selectedItem._id}");
+                    var response = await client.DeleteAsync(Settings.Default.ClassifierServerUrl.TrimEnd('/') + $"/api/v1/material/{selectedItem._id}");
 
                     // On a non-success status the cache and tree are left as they were, and the
                     // status code is shown.

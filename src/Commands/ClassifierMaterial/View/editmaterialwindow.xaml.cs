@@ -51,8 +51,8 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                 DensityTextBox.Text = _selectedItem.Density.ToString();
             if (_selectedItem.Volume != 0)
                 VolumeTextBox.Text = _selectedItem.Volume.ToString();
-            if (_selectedItem.Consumption != 0)
-                ConsumptionCoefficientTextBox.Text = _selectedItem.Consumption.ToString();
+            if (_selectedItem.WriteOffCoefficient != 0)
+                ConsumptionCoefficientTextBox.Text = _selectedItem.WriteOffCoefficient.ToString();
             if (_selectedItem.ConsumptionPer1m != 0)
                 ConsumptionPerMTextBox.Text = _selectedItem.ConsumptionPer1m.ToString();
             if (_selectedItem.ConsumptionPer1m2 != 0)

@@ -584,7 +584,7 @@ namespace BrataVan.Commands.ClassifierWork.View
                 {
                     string token = Settings.Default.AuthToken;
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-                    var response = await client.DeleteAsync($"https://service-host.example/api/v1/service/{selectedItem._id}");
+                    var response = await client.DeleteAsync(Settings.Default.ClassifierServerUrl.TrimEnd('/') + $"/api/v1/service/{selectedItem._id}");
 
                     if (response.IsSuccessStatusCode)
                     {

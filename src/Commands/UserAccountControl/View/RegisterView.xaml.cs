@@ -24,7 +24,7 @@ namespace BrataVan.Commands.UserAccountControl.View
         {
             using (var client = new HttpClient())
             {
-                var uri = new Uri("https://accounts.example/api/v1/auth/register");
+                var uri = new Uri(Properties.Settings.Default.ClassifierServerUrl.TrimEnd('/') + "/api/v1/auth/register");
                 var content = new StringContent(
                     JsonConvert.SerializeObject(new UserRegister
                     {
