@@ -73,7 +73,6 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Start() => status = TransactionStatus.Started;
         public TransactionStatus Commit() => status = TransactionStatus.Committed;
         public TransactionStatus RollBack() => status = TransactionStatus.RolledBack;
-        public TransactionStatus GetStatus() => status;
 
         /// <summary>A transaction still open when disposed is rolled back.</summary>
         public void Dispose()

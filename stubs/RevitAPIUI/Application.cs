@@ -40,10 +40,8 @@ namespace Autodesk.Revit.UI
 
         public Document Document { get; }
         public Selection.Selection Selection { get; } = new Selection.Selection();
-        /// <summary>The ids given to the last ShowElements call.</summary>
-        public ICollection<ElementId> ShownElementIds { get; private set; }
 
-        public void ShowElements(ICollection<ElementId> elementIds) => ShownElementIds = new List<ElementId>(elementIds);
+        public void ShowElements(ICollection<ElementId> elementIds) { }
     }
 
     public class UIControlledApplication

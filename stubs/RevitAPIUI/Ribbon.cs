@@ -48,11 +48,9 @@ namespace Autodesk.Revit.UI
         protected ButtonData(string name, string text, string assemblyName, string className) : base(name)
         {
             Text = text;
-            AssemblyName = assemblyName;
             ClassName = className;
         }
 
-        public string AssemblyName { get; set; }
         public string ClassName { get; set; }
         public ImageSource Image { get; set; }
         public ImageSource LargeImage { get; set; }

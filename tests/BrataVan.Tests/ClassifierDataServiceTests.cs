@@ -182,6 +182,7 @@ namespace BrataVan.Tests
                         Materials = new List<AdditionalMaterial>
                         {
                             new AdditionalMaterial { Code = "44111000-1", Unit = "m2", UserConsumption = 0.5, PricePerUnit = 20 },
+                            new AdditionalMaterial { Code = "44190000-8", Unit = "pcs", UserConsumption = 0.625, PricePerUnit = 4 },
                             new AdditionalMaterial { Code = "44114000-2", Unit = "m3", UserConsumption = 1, PricePerUnit = 99, MainMaterial = true }
                         }
                     });
@@ -190,15 +191,17 @@ namespace BrataVan.Tests
             var table = ElementWorkAndMaterials.GetAllElements(rows, new ModelElementJson { data = new List<ModelCpvClassifier>() });
 
             // Works are ordered by code; a code that matches no work still takes its number.
-            Assert.Equal(new[] { "1", "2", "2.1" }, table.Select(r => r.RowNumber));
+            Assert.Equal(new[] { "1", "2", "2.1", "2.2" }, table.Select(r => r.RowNumber));
             Assert.Equal("Add Code", table[0].Code);
             var work = table[1];
             Assert.Equal(4, work.Volume);
             Assert.Equal(400, work.Total);
             Assert.Equal(2, table[2].Volume);
             Assert.Equal(40, table[2].Total);
-            Assert.Equal(440, work.TotalCostWorkAndMaterials);
-            Assert.Equal(110, work.PriceWorkAndMaterials);
+            // Pieces are whole: 4 x 0.625 = 2.5 becomes 3.
+            Assert.Equal((3, 10), (table[3].Volume, table[3].Total));
+            Assert.Equal(450, work.TotalCostWorkAndMaterials);
+            Assert.Equal(112.5, work.PriceWorkAndMaterials);
         }
 #pragma warning restore CS0612
 

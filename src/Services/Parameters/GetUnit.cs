@@ -108,8 +108,8 @@ namespace BrataVan.Services.Parameters
         /// <returns></returns>
         public static double GetVolumePerUnit(double totalVolumeWork, ModelCpvClassifier elementBudget)
         {
-            // Returns the volume unchanged for measured units; any other unit, including "pcs"
-            // without a dot, gives 0.
+            // Returns the volume unchanged for measured units, pieces rounded up; any other
+            // unit gives 0.
             if (elementBudget != null)
             {
                 if (elementBudget.Unit == "m" || elementBudget.Unit == "m2" || elementBudget.Unit == "m3"
@@ -117,7 +117,7 @@ namespace BrataVan.Services.Parameters
                 {
                     return totalVolumeWork;
                 }
-                else if (elementBudget.Unit == "pcs.")
+                else if (elementBudget.Unit == "pcs." || elementBudget.Unit == "pcs")
                 {
                     // Pieces are whole, so 2.1 becomes 3.
                     return Math.Ceiling(totalVolumeWork); // округлюю до вверх
@@ -143,7 +143,7 @@ namespace BrataVan.Services.Parameters
                     // gives 6.
                     return totalVolumeWork * elementBudget.UserConsumption;
                 }
-                else if (elementBudget.Unit == "pcs.")
+                else if (elementBudget.Unit == "pcs." || elementBudget.Unit == "pcs")
                 {
                     // Rounded up after scaling, so 5 at 0.3 gives 1.5 and then 2.
                     return Math.Ceiling(totalVolumeWork * elementBudget.UserConsumption); // округлюю до вверх
@@ -166,10 +166,10 @@ namespace BrataVan.Services.Parameters
                     || elementService.Unit == "t" || elementService.Unit == "kg")
                 {
                     // Same rule as for AdditionalMaterial: volume times UserConsumption for
-                    // measured units, and only "pcs." with the dot is rounded up.
+                    // measured units, and pieces rounded up.
                     return totalVolumeWork * elementService.UserConsumption;
                 }
-                else if (elementService.Unit == "pcs.")
+                else if (elementService.Unit == "pcs." || elementService.Unit == "pcs")
                 {
                     return Math.Ceiling(totalVolumeWork * elementService.UserConsumption); // округлюю до вверх
                 }

@@ -38,9 +38,9 @@ namespace BrataVan.Services.Parameters
             if (element is Autodesk.Revit.DB.Wall wall && wall.WallType.Kind == WallKind.Basic)
             {
                 // Revit keeps HOST_AREA_COMPUTED in square feet, so it is converted before it is
-                // returned. A basic wall has no "m3" case here, so asking for volume on one
-                // returns 0.
+                // returned.
                 if (classifier.Unit == "m2") return element.get_Parameter(BuiltInParameter.HOST_AREA_COMPUTED).AsDouble().ConvertToSquareMeters();
+                else if (classifier.Unit == "m3") return element.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED).AsDouble().ConvertToCubicMeters();
                 else if (classifier.Unit == "m") return element.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsDouble().ConvertToMeters(); //подсчёт длины стен
                 else if (classifier.Unit == "pcs." || classifier.Unit == "pcs") return 1.0; //подсчёт количества стен
                 // A unit with no case in this branch returns 0 straight away; the call does not
@@ -299,13 +299,13 @@ namespace BrataVan.Services.Parameters
                     }
                     else if (classifier.Unit == "m2" && classifier.PerimeterMm != 0)
                     {
-                        // A non-zero PerimeterMm is multiplied by the length in meters as it
-                        // stands; the perimeter is not converted from millimeters.
-                        if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns || element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns) { return classifier.PerimeterMm * GetColumnLength(element); }
-                        else if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFoundation) { return classifier.PerimeterMm * GetPileLength(element); }
+                        // A non-zero PerimeterMm is converted from millimeters to meters and
+                        // multiplied by the length in meters.
+                        if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns || element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns) { return classifier.PerimeterMm / 1000 * GetColumnLength(element); }
+                        else if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFoundation) { return classifier.PerimeterMm / 1000 * GetPileLength(element); }
                         // This line runs only for categories that neither test above matched,
                         // which does not happen inside this block.
-                        return classifier.PerimeterMm * GetColumnLength(element);
+                        return classifier.PerimeterMm / 1000 * GetColumnLength(element);
                     }
                     else if (classifier.Unit == "m2")
                     {
@@ -373,12 +373,12 @@ namespace BrataVan.Services.Parameters
                     if (classifier.Unit == "t") return classifier.WeightKgPerUnit > 0 ? (GetLengthStrFraming(element) * classifier.WeightKgPerUnit).ConvertToTonnes() : (GetElementVolumeFromGeometry(element).ConvertToCubicMeters() * classifier.MaterialDensity).ConvertToTonnes();
                     // The "kg" unit uses the same choice of source as "t": weight per meter when
                     // it is positive, volume times density when it is not.
-                    if (classifier.Unit == "kg") return classifier.WeightKgPerUnit > 0 ? (GetLengthStrFraming(element) * classifier.WeightKgPerUnit).ConvertToKilograms() : (GetElementVolumeFromGeometry(element).ConvertToCubicMeters() * classifier.MaterialDensity).ConvertToTonnes();
+                    if (classifier.Unit == "kg") return classifier.WeightKgPerUnit > 0 ? (GetLengthStrFraming(element) * classifier.WeightKgPerUnit).ConvertToKilograms() : (GetElementVolumeFromGeometry(element).ConvertToCubicMeters() * classifier.MaterialDensity).ConvertToKilograms();
                     // The length is STRUCTURAL_FRAME_CUT_LENGTH, converted to meters.
                     if (classifier.Unit == "m") return GetLengthStrFraming(element);
-                    // PerimeterMm is multiplied by the length in meters with no unit conversion,
-                    // and a zero perimeter gives 0.
-                    if (classifier.Unit == "m2") return (classifier.PerimeterMm) * GetLengthStrFraming(element);
+                    // PerimeterMm is converted to meters and multiplied by the length in meters; a
+                    // zero perimeter gives 0.
+                    if (classifier.Unit == "m2") return (classifier.PerimeterMm / 1000) * GetLengthStrFraming(element);
                 }
                 else if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Rebar)
                 {

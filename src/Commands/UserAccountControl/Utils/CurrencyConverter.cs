@@ -96,7 +96,7 @@ namespace BrataVan.Commands.UserAccountControl.Utils
                             {
                                 // This entry is quoted the other way round, so its rate is
                                 // inverted and rounded to four places.
-                                cachedExchangeRate = GetInverseRate(caInfo.rateSell);
+                                cachedExchangeRate = (double)GetInverseRate((decimal)caInfo.rateSell);
                                 Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
                                 Properties.Settings.Default.CurrentRateBankUSDtoEUR = cachedExchangeRate;
                                 return cachedExchangeRate;
@@ -154,19 +154,16 @@ namespace BrataVan.Commands.UserAccountControl.Utils
                             Properties.Settings.Default.CurrentRateBankUAHtoEUR = cachedExchangeRate;
                             return cachedExchangeRate;
                         }
-                        else if (intCurrencyCodeA == 840 && (int)caInfo.currencyCodeA == 980 && (int)caInfo.currencyCodeB == 840 && intCurrencyCodeA == 840 && intCurrencyCodeB == 980)
+                        else if (intCurrencyCodeA == 840 && (int)caInfo.currencyCodeA == 840 && (int)caInfo.currencyCodeB == 980 && intCurrencyCodeA == 840 && intCurrencyCodeB == 980)
                         {
-                            // The feed is searched here for an entry keyed hryvnia-to-dollar, and
-                            // its rate is inverted. Example: rateSell 41.5 gives 1 / 41.5 =
-                            // 0.024096…, which rounds to 0.0241.
-                            cachedExchangeRate = GetInverseRate(caInfo.rateSell);
+                            cachedExchangeRate = caInfo.rateSell;
                             Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
                             Properties.Settings.Default.CurrentRateBankUSDtoUAH = cachedExchangeRate;
                             return cachedExchangeRate;
                         }
                         else if (intCurrencyCodeA == 840 && (int)caInfo.currencyCodeA == 978 && (int)caInfo.currencyCodeB == 840 && intCurrencyCodeA == 840 && intCurrencyCodeB == 978)
                         {
-                            cachedExchangeRate = GetInverseRate(caInfo.rateSell);
+                            cachedExchangeRate = (double)GetInverseRate((decimal)caInfo.rateSell);
                             Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
                             Properties.Settings.Default.CurrentRateBankUSDtoEUR = cachedExchangeRate;
                             return cachedExchangeRate;
