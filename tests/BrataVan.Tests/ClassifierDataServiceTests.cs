@@ -248,13 +248,19 @@ namespace BrataVan.Tests
             floor.AddParameter(TestModel.Id(BuiltInParameter.PHASE_CREATED, phase.Id));
             var unknown = model.Add(new Floor(), BuiltInCategory.OST_Floors);
             unknown.AddParameter(TestModel.Text(StaticProjectParameters.cpvMaterialCodeGUID, "00000000-0"));
+            var beam = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralFraming);
+            beam.AddParameter(TestModel.Text(StaticProjectParameters.cpvMaterialCodeGUID, "44212000-5"));
+            beam.AddParameter(TestModel.Number(BuiltInParameter.INSTANCE_LENGTH_PARAM, 6 / 0.3048));
 
-            var row = ElementUtilsPlatforms.GetAllElementsPlatforms(new List<Element> { floor, unknown }, classifier).Single();
+            var rows = ElementUtilsPlatforms.GetAllElementsPlatforms(new List<Element> { floor, unknown, beam }, classifier);
+            var row = rows[0];
 
             Assert.Equal(("Platform A", "Deck", "New Construction"), (row.PerentGroup, row.SubGroup, row.Phase));
             Assert.Equal(2, row.VolumePerUnit, 6);
             Assert.Equal(3200, row.PricePerUnit);
             Assert.Equal(6400, row.Cost);
+            // Steel is weighed per metre of length and priced per kilogram.
+            Assert.Equal(("kg", 216.6, 9097.2), (rows[1].Unit, rows[1].VolumePerUnit, rows[1].Cost));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -53,8 +54,9 @@ namespace BrataVan.Commands.AddProject
             if (dataServices == null || dataMaterials == null)
                 return Result.Failed;
 
-            // Built as the window's own project upload builds them.
-            var rows = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(ElementUtilsService.GetAllElements(classifiedElements, dataServices, dataMaterials), dataServices);
+            // Built as the window's own project upload builds them; works and materials are
+            // looked up in one list, the services first.
+            var rows = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(ElementUtilsService.GetAllElements(classifiedElements, dataServices, dataMaterials), new ModelElementJson { data = dataServices.data.Concat(dataMaterials.data).ToList() });
             new WorkAnaMaterialView(rows).ShowDialog();
 
             return Result.Succeeded;

@@ -108,9 +108,9 @@ namespace BrataVan.Commands.AddProject.Views
             // the grid.
             List<Element> revitElements = FilterMulticategory.GetElementsFromMulticategories(StaticProjectParameters.cpvWorkCodeGUID);
             ModelElementJson directoryWorksService = new ClassifierDataService().GetClassifierService();
-            ModelElementJson directoryWorksComparer = new ClassifierDataService().GetClassifierService();
+            ModelElementJson directoryWorksComparer = new ClassifierDataService().GetClassifierMaterial();
 
-            List<ModelWorkAndMaterial> modelWorkAndMaterials = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(ElementUtilsService.GetAllElements(revitElements, directoryWorksService, directoryWorksComparer), directoryWorksService);
+            List<ModelWorkAndMaterial> modelWorkAndMaterials = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(ElementUtilsService.GetAllElements(revitElements, directoryWorksService, directoryWorksComparer), new ModelElementJson { data = directoryWorksService.data.Concat(directoryWorksComparer.data).ToList() });
 
             foreach (var item in modelWorkAndMaterials)
 			{
@@ -124,10 +124,8 @@ namespace BrataVan.Commands.AddProject.Views
 						Materials = new List<ProjectMaterials>()
 					};
 
-					// Materials are matched to a work by RowNumber; a material row carries its own
-					// classifier row number, so this matches only materials whose number equals
-					// the work's.
-					foreach (var material in modelWorkAndMaterials.Where(m => !m.MainRow && m.RowNumber == item.RowNumber))
+					// A work's materials are the non-main rows that follow it, up to the next work.
+					foreach (var material in modelWorkAndMaterials.Skip(modelWorkAndMaterials.IndexOf(item) + 1).TakeWhile(m => !m.MainRow))
 					{
 						service.Materials.Add(new ProjectMaterials
 						{
@@ -275,6 +273,7 @@ namespace BrataVan.Commands.AddProject.Views
             try
             {
                 ExcelExporter excelExporter = new ExcelExporter();
+                excelExporter.ExportToExcelWorkAndMaterial(allElements, WindowTitle);
             }
             catch (Exception ex)
             {

@@ -3,9 +3,11 @@ using BrataVan.Commands.GoogleDataCenter.Models;
 using BrataVan.Models;
 using BrataVan.Utils;
 using Microsoft.Win32;
+using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -240,6 +242,25 @@ namespace BrataVan.Commands.GoogleDataCenter.Views
             saveFileDialog.Title = "Export to Excel";
             saveFileDialog.FileName = this.WindowTitle + ".xlsx";
 
+            if (saveFileDialog.ShowDialog() == true)
+            {
+                using (FileStream stream = new FileStream(saveFileDialog.FileName, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (ExcelPackage package = new ExcelPackage(stream))
+                {
+                    var worksheet = package.Workbook.Worksheets.Add("Data");
+                    for (int colIndex = 0; colIndex < grid.Columns.Count; colIndex++)
+                    {
+                        worksheet.Cells[1, colIndex + 1].Value = grid.Columns[colIndex].Header as string;
+                        worksheet.Cells[1, colIndex + 1].Style.Font.Bold = true;
+                        // Bound columns name their property in the binding; the Id button column has none.
+                        string propertyName = ((grid.Columns[colIndex] as DataGridBoundColumn)?.Binding as System.Windows.Data.Binding)?.Path.Path ?? "Id";
+                        for (int rowIndex = 0; rowIndex < filteredElements.Count; rowIndex++)
+                            worksheet.Cells[rowIndex + 2, colIndex + 1].Value = typeof(ModelRevitElementWithGroups).GetProperty(propertyName).GetValue(filteredElements[rowIndex]);
+                    }
+                    worksheet.Cells.AutoFitColumns();
+                    package.Save();
+                }
+            }
         }
     }
 
