@@ -145,7 +145,7 @@ namespace BrataVan
 
             // The key is sampled only when Revit raises Idling, so a press counts only if Z is
             // still down at that moment. Every Idling event with Z held down opens the page again.
-            if (Keyboard.GetKeyStates(Key.Z) == KeyStates.Down)
+            if (Keyboard.IsKeyDown(Key.Z))
             {
                 // Тут ми вказуємо посилання, яке хочемо відкрити
                 string url = "https://classifier-help.example";

@@ -74,21 +74,21 @@ namespace BrataVan.Commands.UserAccountControl.Utils
                             if (intCurrencyCodeA == 980 && (int)caInfo.currencyCodeA == 840 && (int)caInfo.currencyCodeB == 980 && intCurrencyCodeA == 980 && intCurrencyCodeB == 840)
                             {
                                 cachedExchangeRate = caInfo.rateSell;
-                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
+                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = lastRequestTime;
                                 Properties.Settings.Default.CurrentRateBankUAHtoUSD = cachedExchangeRate;
                                 return cachedExchangeRate;
                             }
                             else if (intCurrencyCodeA == 980 && (int)caInfo.currencyCodeA == 978 && (int)caInfo.currencyCodeB == 980 && intCurrencyCodeA == 980 && intCurrencyCodeB == 978)
                             {
                                 cachedExchangeRate = caInfo.rateSell;
-                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
+                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = lastRequestTime;
                                 Properties.Settings.Default.CurrentRateBankUAHtoEUR = cachedExchangeRate;
                                 return cachedExchangeRate;
                             }
                             else if (intCurrencyCodeA == 840 && (int)caInfo.currencyCodeA == 840 && (int)caInfo.currencyCodeB == 980 && intCurrencyCodeA == 840 && intCurrencyCodeB == 980)
                             {
                                 cachedExchangeRate = caInfo.rateSell;
-                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
+                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = lastRequestTime;
                                 Properties.Settings.Default.CurrentRateBankUSDtoUAH = cachedExchangeRate;
                                 return cachedExchangeRate;
                             }
@@ -97,21 +97,21 @@ namespace BrataVan.Commands.UserAccountControl.Utils
                                 // This entry is quoted the other way round, so its rate is
                                 // inverted and rounded to four places.
                                 cachedExchangeRate = (double)GetInverseRate((decimal)caInfo.rateSell);
-                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
+                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = lastRequestTime;
                                 Properties.Settings.Default.CurrentRateBankUSDtoEUR = cachedExchangeRate;
                                 return cachedExchangeRate;
                             }
                             else if (intCurrencyCodeA == 978 && (int)caInfo.currencyCodeA == 978 && (int)caInfo.currencyCodeB == 980 && intCurrencyCodeA == 978 && intCurrencyCodeB == 980)
                             {
                                 cachedExchangeRate = caInfo.rateSell;
-                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
+                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = lastRequestTime;
                                 Properties.Settings.Default.CurrentRateBankEURtoUAH = cachedExchangeRate;
                                 return cachedExchangeRate;
                             }
                             else if (intCurrencyCodeA == 978 && (int)caInfo.currencyCodeA == 978 && (int)caInfo.currencyCodeB == 840 && intCurrencyCodeA == 978 && intCurrencyCodeB == 840)
                             {
                                 cachedExchangeRate = caInfo.rateSell;
-                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = DateTime.Now;
+                                Properties.Settings.Default.LastRequestTimeCurrencyFromMonobank = lastRequestTime;
                                 Properties.Settings.Default.CurrentRateBankEURtoUSD = cachedExchangeRate;
                                 return cachedExchangeRate;
                             }

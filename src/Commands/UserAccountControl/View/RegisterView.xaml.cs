@@ -40,10 +40,20 @@ namespace BrataVan.Commands.UserAccountControl.View
                     "application/json"
                 );
                 // Both awaits are taken with .Result, so this handler returns only after the
-                // server has answered.
-                var response = client.PostAsync(uri, content).Result;
+                // server has answered; a server that cannot be reached shows the error message.
+                HttpResponseMessage response;
+                string responseContent;
+                try
+                {
+                    response = client.PostAsync(uri, content).Result;
 
-                var responseContent = response.Content.ReadAsStringAsync().Result;
+                    responseContent = response.Content.ReadAsStringAsync().Result;
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("An error occurred. Please try again later.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
 
                 if(response.IsSuccessStatusCode)
                 {

@@ -405,7 +405,8 @@ namespace BrataVan.Commands.UserAccountControl.View
         /// </summary>
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.UserEmail = Email;
+            if (!string.IsNullOrEmpty(Settings.Default.AuthToken))
+                Settings.Default.UserEmail = Email;
             Settings.Default.ClassifierLanguage = SelectedLanguage;
             Settings.Default.UserCurrency = SelectedCurrency;
             Settings.Default.ClassifierSource = (string)SelectedClassifier;
@@ -420,19 +421,19 @@ namespace BrataVan.Commands.UserAccountControl.View
         }
 
         /// <summary>
-        /// The restored language, currency and material flags live only in the panel. Restoring the
-        /// classifier goes through its setter, which saves settings right away and clears the
-        /// buffer flag.
+        /// The restored language, currency and material flags live only in the panel. The URL is
+        /// restored first, because restoring the classifier goes through its setter, which saves
+        /// settings right away and clears the buffer flag.
         /// </summary>
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
             SelectedLanguage = _selectedLanguageBackup;
             SelectedCurrency = _selectedCurrencyBackup;
+            CurrentUrlClassifierServer = _currentUrlClassifierServerBackup;
             SelectedClassifier = _selectedClassifierBackup;
             MainMaterialsChecked = _mainMaterialsCheckedBackup;
             BudgetClassifierChecked = _budgetClassifierCheckedBackup;
             AdditionalMaterialsChecked = _additionalMaterialsCheckedBackup;
-            CurrentUrlClassifierServer = _currentUrlClassifierServerBackup;
             Close();
         }
         #endregion
