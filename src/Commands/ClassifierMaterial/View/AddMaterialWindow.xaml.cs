@@ -28,9 +28,11 @@ namespace BrataVan.Commands.ClassifierMaterial.View
             if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 // This runs on every text change, so each keystroke starts a separate translation
-                // request. The box gets whichever result is written last.
+                // request. A reply for text that has changed since is dropped.
                 Translator translator = new Translator();
-                string UAtranslation = await translator.TranslateTextAsync(DescriptionUATextBox.Text, "en");
+                string sourceText = DescriptionUATextBox.Text;
+                string UAtranslation = await translator.TranslateTextAsync(sourceText, "en");
+                if (DescriptionUATextBox.Text != sourceText) return;
                 // Detach the EN handler while writing the translation so the assignment does not
                 // fire DescriptionENTextBox_TextChanged and send the text back for translation,
                 // which would bounce between the two boxes.
@@ -44,7 +46,9 @@ namespace BrataVan.Commands.ClassifierMaterial.View
             if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 Translator translator = new Translator();
-                string ENtranslation = await translator.TranslateTextAsync(DescriptionENTextBox.Text, "uk");
+                string sourceText = DescriptionENTextBox.Text;
+                string ENtranslation = await translator.TranslateTextAsync(sourceText, "uk");
+                if (DescriptionENTextBox.Text != sourceText) return;
                 // Detach the UA handler while writing the translation for the same reason:
                 // otherwise the write would trigger a translation back to English and the boxes
                 // would keep overwriting each other.

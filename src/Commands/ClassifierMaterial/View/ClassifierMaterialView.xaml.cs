@@ -26,8 +26,8 @@ namespace BrataVan.Commands.ClassifierMaterial.View
         private UserAccountControl.Model.UserDetail _curentUser;
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         /// <summary>
-        /// Keyed by a parent's _id, holding that parent's children sorted by Code. A main category
-        /// is instead stored under its own id as a one-item list of itself, so that scanning all
+        /// Keyed by a parent's _id, holding that parent's children sorted by Code. The main
+        /// categories, which have no parent, are stored under the empty key, so that scanning all
         /// cached lists can also find main categories as parents.
         /// </summary>
         private Dictionary<string, List<ClassifierMaterialElements>> _materialsCache;
@@ -137,7 +137,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                     if (error != null)
                     {
                         var messageBoxText = LanguageManager.GetMessageByLanguage("Помилка під час пошуку матеріалів!", "Error searching materials!");
-                        DialogManager.ShowErrorMessage(this, error.Message);
+                        DialogManager.ShowErrorMessage(this, $"{messageBoxText}\n{error.Message}");
                     }
                     else if (results != null && results.Count > 0)
                     {
@@ -167,16 +167,12 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                 var allMainCategories = await _service.GetMainCategoriesOfMaterials(authToken);
 
                 // On a null result or an exception the tree keeps whatever it showed before.
-                // Exceptions only go to the console.
+                // An exception is shown to the user.
                 if (allMainCategories != null)
                 {
+                    _materialsCache[string.Empty] = allMainCategories;
                     foreach (var item in allMainCategories)
                     {
-                        // Running this again, e.g. each time the search box is emptied, replaces
-                        // any child list cached under a main category's id with this one-item
-                        // list.
-                        _materialsCache[item._id] = new List<ClassifierMaterialElements> { item };
-
                         var currency = item.Currency;
                         item.Price = item.Price;
                     }
@@ -189,7 +185,8 @@ namespace BrataVan.Commands.ClassifierMaterial.View
             }
             catch (Exception ex)
             {
-                Console.WriteLine($"An error occurred while loading main categories: {ex.Message}");
+                var messageText = LanguageManager.GetMessageByLanguage("Помилка під час завантаження основних категорій: ", "An error occurred while loading main categories: ");
+                DialogManager.ShowErrorMessage(this, messageText + ex.Message);
             }
         }
 
@@ -316,6 +313,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                 foreach (var elementId in selectedElementIDs)
                 {
                     var element = RevitManager.Document.GetElement(elementId);
+                    int errorsBefore = errorEmptyParameterInElementMessages.Count;
                     // The three values are looked up by shared-parameter GUID, and an element is
                     // written only when all three parameters are present on it.
                     var idMaterialParameter = element.get_Parameter(StaticProjectParameters.cpvMaterialIdGUID);
@@ -335,7 +333,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                         errorEmptyParameterInElementMessages.Add(LanguageManager.GetMessageByLanguage("Параметр \"CPV.Material.Description\" відсутній у елемента.", "Parameter \"CPV.Material.Description\" is missing in the element."));
                     }
 
-                    if (errorEmptyParameterInElementMessages.Count == 0)
+                    if (errorEmptyParameterInElementMessages.Count == errorsBefore)
                     {
                         GetCpvCode.SetParameterValueTypeAndInstance(element, StaticProjectParameters.cpvMaterialIdGUID, classifierMaterialElement._id);
                         GetCpvCode.SetParameterValueTypeAndInstance(element, StaticProjectParameters.cpvMaterialCodeGUID, classifierMaterialElement.Code);
@@ -452,7 +450,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
 
                     // Finds the first cached item whose Children contain the edited id. If none is
                     // found, the server copy is updated but the tree is not.
-                    var parentItem = _materialsCache.Values.SelectMany(p => p).FirstOrDefault(p => p.Children.Any(c => c._id == updatedItem._id));
+                    var parentItem = _materialsCache.Values.SelectMany(p => p).FirstOrDefault(p => p.Children != null && p.Children.Any(c => c._id == updatedItem._id));
                     if (parentItem != null)
                     {
                         var index = parentItem.Children.FindIndex(c => c._id == updatedItem._id);
@@ -535,7 +533,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                         }
                         Dispatcher.Invoke(() =>
                         {
-                            var parentItem = _materialsCache.Values.SelectMany(p => p).FirstOrDefault(p => p.Children.Any(c => c._id == selectedItem._id));
+                            var parentItem = _materialsCache.Values.SelectMany(p => p).FirstOrDefault(p => p.Children != null && p.Children.Any(c => c._id == selectedItem._id));
                             if (parentItem != null)
                             {
                                 // Removal matches the instance taken from the tree's selection,
@@ -550,10 +548,10 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                             }
                             else
                             {
-                                // When no cached parent contains the item, the root is reset to
-                                // the first remaining cached list.
+                                // When no cached parent contains the item, e.g. a main category,
+                                // the root is reloaded with all main categories.
                                 MaterialsTreeView.ItemsSource = null;
-                                MaterialsTreeView.ItemsSource = _materialsCache.Values.FirstOrDefault();
+                                LoadMainCategories();
                             }
                         });
                         if (unitMessege == "category")

@@ -116,7 +116,10 @@ namespace BrataVan.Commands.ClassifierMaterial.View
             if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 var translator = new Translator();
-                var translation = await translator.TranslateTextAsync(DescriptionUATextBox.Text, "en");
+                var sourceText = DescriptionUATextBox.Text;
+                var translation = await translator.TranslateTextAsync(sourceText, "en");
+                // A reply for text that has changed since is dropped; the newer request fills the box.
+                if (DescriptionUATextBox.Text != sourceText) return;
                 // Detach this box's own handler before writing the translation so the assignment
                 // does not start a translation back the other way. Without this the two boxes
                 // would keep translating each other's text in a loop. The handler is re-attached
@@ -132,7 +135,9 @@ namespace BrataVan.Commands.ClassifierMaterial.View
             if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 var translator = new Translator();
-                var translation = await translator.TranslateTextAsync(DescriptionENTextBox.Text, "uk");
+                var sourceText = DescriptionENTextBox.Text;
+                var translation = await translator.TranslateTextAsync(sourceText, "uk");
+                if (DescriptionENTextBox.Text != sourceText) return;
                 // Same guard as in the other handler: unhook, assign, rehook, so a translated
                 // description does not trigger a return translation.
                 DescriptionUATextBox.TextChanged -= DescriptionUATextBox_TextChanged;

@@ -150,6 +150,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
                 foreach (var id in selectedIdsCollection)
                 {
                     Autodesk.Revit.DB.Element selectedElement = RevitManager.Document.GetElement(id);
+                    int errorsBefore = errors.Count;
                     var parameterMaterialId = selectedElement.get_Parameter(StaticProjectParameters.cpvMaterialIdGUID);
                     if (parameterMaterialId == null)
                     {
@@ -174,7 +175,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
                                         
                     // All three parameters are checked before any is written, so an element never
                     // gets only part of the classification.
-                    if (errors.Count == 0)
+                    if (errors.Count == errorsBefore)
                     {
                         Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvMaterialIdGUID, selectedMaterial._id);
                         Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvMaterialCodeGUID, selectedMaterial.Code);

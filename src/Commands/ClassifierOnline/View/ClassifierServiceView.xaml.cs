@@ -146,6 +146,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
                 foreach (var id in selectedIdsCollection)
                 {
                     Autodesk.Revit.DB.Element selectedElement = RevitManager.Document.GetElement(id);
+                    int errorsBefore = errors.Count;
                     var parameterMaterialId = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkIdGUID);
                     if (parameterMaterialId == null)
                     {
@@ -170,7 +171,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
                     
                     // All three work parameters are checked before any is written, so an element
                     // never gets only part of the classification.
-                    if (errors.Count == 0)
+                    if (errors.Count == errorsBefore)
                     {
                         Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkIdGUID, selectedMaterial._id);
                         Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkCodeGUID, selectedMaterial.Code);

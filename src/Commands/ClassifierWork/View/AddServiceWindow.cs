@@ -28,9 +28,11 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 // Each keystroke starts its own translation request, so replies can come back out
-                // of order and an older result can overwrite a newer one.
+                // of order; a reply for text that has changed since is dropped.
                 Translator translatorUkToEn = new();
-                var translatedText = await translatorUkToEn.TranslateTextAsync(DescriptionUATextBox.Text, "en");
+                var sourceText = DescriptionUATextBox.Text;
+                var translatedText = await translatorUkToEn.TranslateTextAsync(sourceText, "en");
+                if (DescriptionUATextBox.Text != sourceText) return;
 
                 // The handler is unhooked while the other box is written, so the change does not
                 // trigger translation back the other way.
@@ -47,7 +49,9 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 Translator translatorEnToUk = new();
-                var translatedText = await translatorEnToUk.TranslateTextAsync(DescriptionENTextBox.Text, "uk");
+                var sourceText = DescriptionENTextBox.Text;
+                var translatedText = await translatorEnToUk.TranslateTextAsync(sourceText, "uk");
+                if (DescriptionENTextBox.Text != sourceText) return;
 
                 DescriptionUATextBox.TextChanged -= DescriptionUATextBox_TextChanged;
                 DescriptionUATextBox.Text = translatedText;

@@ -55,8 +55,8 @@ namespace BrataVan.Commands.ClassifierWork.View
         private UserDetail? _curentUser;
         private ClassifierServer _service;
         /// <summary>
-        /// Maps an item's _id to the list shown beneath it. For a main category whose children have
-        /// not been fetched, the list holds only that category.
+        /// Maps an item's _id to the list shown beneath it. The main categories, which have no
+        /// parent, are held under the empty key.
         /// </summary>
         private Dictionary<string, List<ClassifierWorkElements>> _servicesCache;
 
@@ -168,10 +168,10 @@ namespace BrataVan.Commands.ClassifierWork.View
                 {
                     if (error != null)
                     {
-                        LanguageManager.GetMessageByLanguage(
+                        var messageSearchError = LanguageManager.GetMessageByLanguage(
                                               "Помилка під час пошуку роботи / послуги!",
                                               "Error searching services!");
-                        DialogManager.ShowErrorMessage(this, error.Message);
+                        DialogManager.ShowErrorMessage(this, $"{messageSearchError}\n{error.Message}");
                         return;
                     }
 
@@ -197,8 +197,8 @@ namespace BrataVan.Commands.ClassifierWork.View
         #region Load Work
 
         /// <summary>
-        /// async void, so callers continue before the data arrives. A failure is only written to
-        /// the console, and the tree keeps whatever it showed before.
+        /// async void, so callers continue before the data arrives. A failure is shown in a
+        /// message, and the tree keeps whatever it showed before.
         /// </summary>
         private async void LoadMainCategories()
         {
@@ -210,14 +210,12 @@ namespace BrataVan.Commands.ClassifierWork.View
 
                 if (allMainCategories != null)
                 {
-                    // Cache the categories
+                    // Cache the categories under the empty key, so the parent lookups over
+                    // _servicesCache.Values also see top-level categories, and selecting a
+                    // category, which caches its children under its _id, does not hide it.
+                    _servicesCache[string.Empty] = allMainCategories;
                     foreach (var category in allMainCategories)
                     {
-                        // Each main category is stored as a one-element list under its own _id, so
-                        // the parent lookups over _servicesCache.Values also see top-level
-                        // categories. Selecting a category later replaces this entry with its
-                        // fetched children.
-                        _servicesCache[category._id] = new List<ClassifierWorkElements> { category };
                         category.Price = category.Price;
                     }
 
@@ -230,7 +228,8 @@ namespace BrataVan.Commands.ClassifierWork.View
             }
             catch (Exception ex)
             {
-                Console.WriteLine($"An error occurred while loading main categories: {ex.Message}");
+                var messageLoadError = LanguageManager.GetMessageByLanguage("Помилка під час завантаження основних категорій: ", "An error occurred while loading main categories: ");
+                DialogManager.ShowErrorMessage(this, messageLoadError + ex.Message);
             }
         }
 
@@ -367,6 +366,7 @@ namespace BrataVan.Commands.ClassifierWork.View
                 foreach (var id in selection)
                 {
                     var element = RevitManager.Document.GetElement(id);
+                    int errorsBefore = errorMessages.Count;
                     var paramIdWork = element.get_Parameter(StaticProjectParameters.cpvWorkIdGUID);
                     var paramCodeWork = element.get_Parameter(StaticProjectParameters.cpvWorkCodeGUID);
                     var paramDescriptionWork = element.get_Parameter(StaticProjectParameters.cpvWorkDescriptionGUID);
@@ -385,7 +385,7 @@ namespace BrataVan.Commands.ClassifierWork.View
                     {
                         errorMessages.Add(LanguageManager.GetMessageByLanguage("Параметр \"CPV.Work.Description\" відсутній у елемента.", "Parameter \"CPV.Work.Description\" is missing in the element."));
                     }
-                    if (errorMessages.Count == 0)
+                    if (errorMessages.Count == errorsBefore)
                     {
                         GetCpvCode.SetParameterValueTypeAndInstance(element, StaticProjectParameters.cpvWorkIdGUID, data._id);
                         GetCpvCode.SetParameterValueTypeAndInstance(element, StaticProjectParameters.cpvWorkCodeGUID, data.Code);
@@ -511,7 +511,7 @@ namespace BrataVan.Commands.ClassifierWork.View
                     // contain the edited _id. If none matches, nothing local changes and no
                     // success message is shown.
                     var parentItem = _servicesCache.Values.SelectMany(p => p)
-                        .FirstOrDefault(p => p.Children.Any(c => c._id == updatedItem._id));
+                        .FirstOrDefault(p => p.Children != null && p.Children.Any(c => c._id == updatedItem._id));
 
                     if (parentItem != null)
                     {
@@ -598,7 +598,7 @@ namespace BrataVan.Commands.ClassifierWork.View
                         Dispatcher.Invoke(() =>
                         {
                             var parentItem = _servicesCache.Values.SelectMany(p => p)
-                                .FirstOrDefault(p => p.Children.Any(c => c._id == selectedItem._id));
+                                .FirstOrDefault(p => p.Children != null && p.Children.Any(c => c._id == selectedItem._id));
 
                             if (parentItem != null)
                             {
@@ -614,8 +614,10 @@ namespace BrataVan.Commands.ClassifierWork.View
                             }
                             else
                             {
+                                // No cached parent holds the item, e.g. a main category: the root
+                                // is reloaded with all main categories.
                                 WorkTreeView.ItemsSource = null;
-                                WorkTreeView.ItemsSource = _servicesCache.Values.FirstOrDefault();
+                                LoadMainCategories();
                             }
                         });
                         if (unitMessege == "category")

@@ -63,7 +63,10 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 Translator translatorUkToEn = new();
-                var translatedText = await translatorUkToEn.TranslateTextAsync(DescriptionUATextBox.Text, "en");
+                var sourceText = DescriptionUATextBox.Text;
+                var translatedText = await translatorUkToEn.TranslateTextAsync(sourceText, "en");
+                // A reply for text that has changed since is dropped; the newer request fills the box.
+                if (DescriptionUATextBox.Text != sourceText) return;
 
                 // Unhooked while writing so the other box does not translate back.
                 DescriptionENTextBox.TextChanged -= DescriptionENTextBox_TextChanged;
@@ -77,7 +80,9 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 Translator translatorEnToUk = new();
-                var translatedText = await translatorEnToUk.TranslateTextAsync(DescriptionENTextBox.Text, "uk");
+                var sourceText = DescriptionENTextBox.Text;
+                var translatedText = await translatorEnToUk.TranslateTextAsync(sourceText, "uk");
+                if (DescriptionENTextBox.Text != sourceText) return;
 
                 DescriptionUATextBox.TextChanged -= DescriptionUATextBox_TextChanged;
                 DescriptionUATextBox.Text = translatedText;
