@@ -251,8 +251,16 @@ namespace BrataVan.Tests
             var beam = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralFraming);
             beam.AddParameter(TestModel.Text(StaticProjectParameters.cpvMaterialCodeGUID, "44212000-5"));
             beam.AddParameter(TestModel.Number(BuiltInParameter.INSTANCE_LENGTH_PARAM, 6 / 0.3048));
+            // No length and no geometry: the BH_Length parameter gives the length.
+            var bhBeam = model.Add(new FamilyInstance(), BuiltInCategory.OST_StructuralFraming);
+            bhBeam.AddParameter(TestModel.Text(StaticProjectParameters.cpvMaterialCodeGUID, "44212000-5"));
+            bhBeam.AddParameter(new Parameter("BH_Length", StorageType.Double, 6 / 0.3048));
+            classifier.data.Add(new ModelCpvClassifier { Code = "44999999-9", Unit = "m3" });
+            var unpriced = model.Add(new Floor(), BuiltInCategory.OST_Floors);
+            unpriced.AddParameter(TestModel.Text(StaticProjectParameters.cpvMaterialCodeGUID, "44999999-9"));
+            unpriced.AddParameter(TestModel.Number(BuiltInParameter.HOST_VOLUME_COMPUTED, 1));
 
-            var rows = ElementUtilsPlatforms.GetAllElementsPlatforms(new List<Element> { floor, unknown, beam }, classifier);
+            var rows = ElementUtilsPlatforms.GetAllElementsPlatforms(new List<Element> { floor, unknown, beam, bhBeam, unpriced }, classifier);
             var row = rows[0];
 
             Assert.Equal(("Platform A", "Deck", "New Construction"), (row.PerentGroup, row.SubGroup, row.Phase));
@@ -261,6 +269,9 @@ namespace BrataVan.Tests
             Assert.Equal(6400, row.Cost);
             // Steel is weighed per metre of length and priced per kilogram.
             Assert.Equal(("kg", 216.6, 9097.2), (rows[1].Unit, rows[1].VolumePerUnit, rows[1].Cost));
+            Assert.Equal((216.6, 9097.2), (rows[2].VolumePerUnit, rows[2].Cost));
+            // An entry with no price gives a row priced at 0.
+            Assert.Equal((0.0, 0.0), (rows[3].PricePerUnit, rows[3].Cost));
         }
     }
 }

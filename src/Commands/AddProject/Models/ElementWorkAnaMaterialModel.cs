@@ -114,10 +114,9 @@ namespace BrataVan.Commands.AddProject.Models
                                         double volumeMaterial = agn.Sum(material => GetVolume.GetElementVolumePerUnit(material.Element, cpvItemMaterial));
                                         double materialsPerUnit = GetUnit.GetMaterialPerUnitFromClassifier(agn.FirstOrDefault().Element, cpvItemMaterial);
 
-                                        // The write-off coefficient scales the shown volume and
-                                        // per-unit use, but Total uses the unscaled volume: 10
-                                        // units at 5.00 with coefficient 1.1 show volume 11 and
-                                        // cost 50.00.
+                                        // The write-off coefficient scales the volume, the per-unit
+                                        // use and so the cost: 10 units at 5.00 with coefficient
+                                        // 1.1 give volume 11 and cost 55.00.
                                         double coefficient = GetValueCoefficientOrOne(cpvItemMaterial.WriteOffCoefficient);
 
                                         ModelWorkAndMaterial childItem = new ModelWorkAndMaterial()
@@ -132,7 +131,7 @@ namespace BrataVan.Commands.AddProject.Models
                                             VolumePerUnit = materialsPerUnit * coefficient,
                                             Volume = volumeMaterial * coefficient,
                                             PricePerUnit = priceMaterialClass,
-                                            Total = Math.Round(volumeMaterial * priceMaterialClass, 2),
+                                            Total = Math.Round(volumeMaterial * coefficient * priceMaterialClass, 2),
                                             MainRow = false
                                         };
 

@@ -205,8 +205,8 @@ namespace BrataVan.Commands.CountAllMaterialAndWork.Model
                     // in the list.
                     itemRow.TotalMaterials = totalOwnMaterial;
                     itemRow.TotalCostWorkAndMaterials = itemRow.Total + totalOwnMaterial;
-                    // With a zero work volume this division gives Infinity or NaN.
-                    itemRow.PriceWorkAndMaterials = itemRow.TotalCostWorkAndMaterials / itemRow.Volume;
+                    // A zero work volume gives no price per unit (0), not Infinity or NaN.
+                    itemRow.PriceWorkAndMaterials = itemRow.Volume == 0 ? 0 : itemRow.TotalCostWorkAndMaterials / itemRow.Volume;
 
                     numberRow++;
                 }

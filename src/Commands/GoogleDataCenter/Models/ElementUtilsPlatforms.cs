@@ -43,9 +43,8 @@ public static class ElementUtilsPlatforms
             var group = GetParentGroup(subgroup);
             var levelName = GetLevelNameFromElement(element);
             var elementVolume = GetElementVolumePerUnit(element, classifier);
-            // Price.Value is read without a null check, so a classifier entry with no price throws
-            // and aborts the whole run.
-            var priceUnit = Math.Round((double)classifierElement.Price.Value, 2);
+            // An entry with no price is priced at 0, as GetPrice does.
+            var priceUnit = Math.Round(classifierElement.Price ?? 0, 2);
             // Cost is rounded after multiplying by the rounded unit price, e.g. 2.345 units at
             // 10.004 gives 2.345 * 10.00 = 23.45.
             var elementCost = Math.Round(elementVolume * priceUnit, 2);
@@ -380,9 +379,8 @@ public static class ElementUtilsPlatforms
                             weightInElement =
                                 Math.Round(targetElement.MaterialDensity * volumeM3, 2);
                             projVal = weightInElement;
-                            // This returns even when the volume is 0, so the BH_Length fallback
-                            // below is never reached for FamilyInstance elements.
-                            return projVal;
+                            // A zero volume goes on to the BH_Length fallback below.
+                            if (weightInElement != 0) return projVal;
                         }
                     }
 
@@ -396,8 +394,9 @@ public static class ElementUtilsPlatforms
 
                             // конвертуємо у метри
                             var element_sh = UnitUtils.ConvertFromInternalUnits(internalValue, UnitTypeId.Meters);
+                            // Weighed per metre, as the length above is.
 
-                            weightInElement = Math.Round(targetElement.MaterialDensity * element_sh, 2);
+                            weightInElement = Math.Round(targetElement.WeightKgPerUnit * element_sh, 2);
                             projVal = weightInElement;
                             return projVal;
                         }
