@@ -114,7 +114,7 @@ namespace BrataVan.Commands.CountAllMaterialAndWork
                 var allElements = ElementWorkAndMaterials.GetAllElements(ElementUtilsService.GetAllElements(classifiedElements, dataServices, dataMaterials),dataMaterials);
 
                 // Отримуємо поточний процес
-                var proc = Process.GetCurrentProcess();
+                using var proc = Process.GetCurrentProcess();
 
                 CountAllMaterialAndWorkView countAllMateralAndWorkView = new CountAllMaterialAndWorkView(allElements);
                 // Owning the modeless window by Revit's main window keeps it above Revit; Show

@@ -102,7 +102,7 @@ namespace BrataVan.Commands.CountAllMaterials
                 var result = ElementUtilsPruduct.GetAllElements(elementsWithCode, classifierMatireal);
 
                 // Получение текущего процесса
-                Process currentProcess = Process.GetCurrentProcess();
+                using Process currentProcess = Process.GetCurrentProcess();
 
                 // Создание окна подсчета материалов
                 CountAllMaterialsView countAllWorksWindow = new CountAllMaterialsView(result);

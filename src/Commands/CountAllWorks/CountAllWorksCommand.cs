@@ -105,7 +105,7 @@ internal class CountAllWorksCommand : IExternalCommand
                 ElementUtilsService.GetAllElements(elementsFromMulticategories, servicesClassifier,
                     materialsClassifier);
 
-            var currentProc = Process.GetCurrentProcess();
+            using var currentProc = Process.GetCurrentProcess();
             var itemsView = new ItemServicesView(dataPerUnitItems);
             // Parenting to the Revit main window keeps the modeless view above Revit; Show returns
             // at once, so the command ends while the window stays open.

@@ -49,7 +49,7 @@ namespace BrataVan.Commands.GoogleDataCenter
 
             // Zugriff auf Revit's Window Handle und als Owner setzen
             Document doc = commandData.Application.ActiveUIDocument.Document;
-            Process p = Process.GetCurrentProcess();
+            using Process p = Process.GetCurrentProcess();
             var plaformsView = new PlatformsCommandView(allElementsWithGroups.ToList());
             // Setting the owner to the Revit main window keeps the modeless view above Revit and
             // closes it with Revit.

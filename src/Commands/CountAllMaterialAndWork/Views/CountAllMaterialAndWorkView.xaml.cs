@@ -156,9 +156,10 @@ namespace BrataVan.Commands.CountAllMaterialAndWork.Views
                             MessageBox.Show(LanguageManager.GetMessageByLanguage("Деякі елементи з наступними Id було видалено: " + string.Join(", ", missingIds), "Some elements have been deleted: " + string.Join(", ", missingIds)));
                         }
                         // Only the elements still present are selected and zoomed to; deleted ones
-                        // are only reported.
+                        // are only reported. ShowElements refuses an empty list, so with none left
+                        // nothing is shown.
                         RevitManager.UIDocument.Selection.SetElementIds(revitIds);
-                        RevitManager.UIDocument.ShowElements(revitIds);
+                        if (revitIds.Any()) RevitManager.UIDocument.ShowElements(revitIds);
                     }
                     else
                     {

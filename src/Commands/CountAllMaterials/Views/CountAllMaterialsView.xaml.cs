@@ -102,13 +102,15 @@ namespace BrataVan.Commands.CountAllMaterials.Views
             txtTotal_m2.Text = $"{total_m2.ToString("N2")} m2";
             decimal total_m = CalculateTotal_m();
             txtTotal_m.Text = $"{total_m.ToString("N2")} m";
-            UpdateFilterComboBoxes();
+            // The option lists are filled once: refilling them would clear every box's choice.
+            if (cmbLevelFilter.ItemsSource == null) UpdateFilterComboBoxes();
         }
 
         private void Filter_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ComboBox comboBox = sender as ComboBox;
-            string filterText = comboBox.SelectedItem as string;
+            // A box cleared by the reset button has no choice, like its empty entry.
+            string filterText = comboBox.SelectedItem as string ?? "";
 
             if (comboBox.Name == "cmbDocumentFilter")
             {
@@ -122,57 +124,76 @@ namespace BrataVan.Commands.CountAllMaterials.Views
             else if (comboBox.Name == "cmbLevelFilter")
             {
                 UpdateGridItemsSource();
-                // Each filter narrows the current filteredElements rather than allElements, so
-                // selections in several boxes combine. Choosing the empty entry brings back
-                // allElements, which also drops whatever the other boxes had applied.
+                // Each filter narrows the rows of the other boxes' choices, so selections in
+                // several boxes combine and a new choice replaces this box's earlier one. The
+                // empty entry drops only this box's filter.
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Level == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Level == filterText).ToList();
             }
             else if (comboBox.Name == "cmbMarkFilter")
             {
                 UpdateGridItemsSource();
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Mark == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Mark == filterText).ToList();
             }
             else if (comboBox.Name == "cmbCodeFilter")
             {
                 UpdateGridItemsSource();
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Code == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Code == filterText).ToList();
             }
             else if (comboBox.Name == "cmbCategoryFilter")
             {
                 UpdateGridItemsSource();
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Category == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Category == filterText).ToList();
             }
             else if (comboBox.Name == "cmbNameFilter")
             {
                 UpdateGridItemsSource();
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Name == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Name == filterText).ToList();
             }
             else if (comboBox.Name == "cmbDescriptionFilter")
             {
                 UpdateGridItemsSource();
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Description == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Description == filterText).ToList();
             }
             else if (comboBox.Name == "cmbUnitFilter")
             {
                 UpdateGridItemsSource();
                 filteredElements = filterText == ""
-                    ? allElements
-                    : filteredElements.Where(element => element.Unit == filterText).ToList();
+                    ? FilterByOtherBoxes(comboBox)
+                    : FilterByOtherBoxes(comboBox).Where(element => element.Unit == filterText).ToList();
             }
             UpdateGridItemsSource();
         }
+
+        /// <summary>
+        /// All rows that match the choice of every filter box but the given one; an empty choice
+        /// matches every row.
+        /// </summary>
+        private List<ModelRevitElementForMaterial> FilterByOtherBoxes(ComboBox changed)
+        {
+            return allElements.Where(element => IsChosen(changed, cmbLevelFilter, element.Level)
+                && IsChosen(changed, cmbMarkFilter, element.Mark) && IsChosen(changed, cmbCodeFilter, element.Code)
+                && IsChosen(changed, cmbCategoryFilter, element.Category) && IsChosen(changed, cmbNameFilter, element.Name)
+                && IsChosen(changed, cmbDescriptionFilter, element.Description) && IsChosen(changed, cmbUnitFilter, element.Unit)).ToList();
+        }
+
+        private static bool IsChosen(ComboBox changed, ComboBox box, string value)
+        {
+            string choice = box.SelectedItem as string;
+            return box == changed || string.IsNullOrEmpty(choice) || choice == value;
+        }
+
         /// <summary>
         /// The option lists are built from allElements, not from the filtered rows, so every value
         /// stays selectable no matter which filters are active.
@@ -302,9 +323,10 @@ namespace BrataVan.Commands.CountAllMaterials.Views
             cmbNameFilter.SelectedItem = null;
             cmbCodeFilter.SelectedItem = null;
             cmbDescriptionFilter.SelectedItem = null;
+            cmbUnitFilter.SelectedItem = null;
             // Reset filtered elements to all elements
             filteredElements = allElements;
-            // The grid, totals and option lists are refreshed from the whole element list.
+            // The grid and totals are refreshed from the whole element list.
             UpdateGridItemsSource();
         }
 

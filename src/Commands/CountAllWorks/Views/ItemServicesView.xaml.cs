@@ -70,8 +70,8 @@ namespace BrataVan.Commands.CountAllWorks.Views
         }
 
         /// <summary>
-        /// This is called after every filter change. It re-sorts the grid, recomputes every total
-        /// from filteredElements and refills all filter lists.
+        /// This is called after every filter change. It re-sorts the grid and recomputes every total
+        /// from filteredElements; the filter lists are filled on the first call only.
         /// </summary>
         private void UpdateGridItemsSource()
         {
@@ -106,20 +106,21 @@ namespace BrataVan.Commands.CountAllWorks.Views
             decimal total_m = CalculateTotal_m();
             txtTotal_m.Text = total_m.ToString("N2") + " m";
 
-            // The filter lists are rebuilt from allElements, so their choices never shrink as
-            // filters narrow the rows.
-            UpdateFilterComboBoxes();
+            // The filter lists come from allElements, so their choices never shrink as filters
+            // narrow the rows. They are filled once: refilling them would clear every box's choice.
+            if (cmbLevelFilter.ItemsSource == null) UpdateFilterComboBoxes();
         }
 
         /// <summary>
-        /// Filters stack. Each non-empty choice narrows the current filteredElements, not the full
-        /// list, so picking two values in one box after another can leave no rows. An empty choice
-        /// resets to all elements and drops every other active filter too.
+        /// Filters stack. Each non-empty choice narrows the rows of the other boxes' choices, so a
+        /// new value in one box replaces its earlier one. An empty choice drops only that box's
+        /// filter.
         /// </summary>
         private void Filter_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ComboBox comboBox = sender as ComboBox;
-            string filterText = comboBox?.SelectedItem as string;
+            // A box cleared by the reset button has no choice, like its empty entry.
+            string filterText = comboBox?.SelectedItem as string ?? "";
 
             // Фильтрация по выбранному фильтру
             if (comboBox?.Name == "cmbDocumentFilter")
@@ -142,11 +143,11 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 // Фильтрация по Levels
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Level == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Level == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }
 
@@ -155,11 +156,11 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 // Фильтрация по Mark
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Mark == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Mark == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }
 
@@ -168,11 +169,11 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 // Фильтрация по Code
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Code == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Code == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }
 
@@ -181,11 +182,11 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 // Фильтрация по Category
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Category == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Category == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }
 
@@ -194,11 +195,11 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 // Фильтрация по Name
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Name == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Name == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }
 
@@ -207,11 +208,11 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 // Фильтрация по Description
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Description == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Description == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }
 
@@ -222,16 +223,34 @@ namespace BrataVan.Commands.CountAllWorks.Views
                 UpdateGridItemsSource();
                 if (filterText != "")
                 {
-                    filteredElements = filteredElements.Where(element => element.Unit == filterText).ToList();
+                    filteredElements = FilterByOtherBoxes(comboBox).Where(element => element.Unit == filterText).ToList();
                 }
                 else
                 {
-                    filteredElements = allElements;
+                    filteredElements = FilterByOtherBoxes(comboBox);
                 }
             }          
 
             // Отображение отфильтрованных элементов
             UpdateGridItemsSource();
+        }
+
+        /// <summary>
+        /// All rows that match the choice of every filter box but the given one; an empty choice
+        /// matches every row.
+        /// </summary>
+        private List<ModelRevitElementForService> FilterByOtherBoxes(ComboBox changed)
+        {
+            return allElements.Where(element => IsChosen(changed, cmbLevelFilter, element.Level)
+                && IsChosen(changed, cmbMarkFilter, element.Mark) && IsChosen(changed, cmbCodeFilter, element.Code)
+                && IsChosen(changed, cmbCategoryFilter, element.Category) && IsChosen(changed, cmbNameFilter, element.Name)
+                && IsChosen(changed, cmbDescriptionFilter, element.Description) && IsChosen(changed, cmbUnitFilter, element.Unit)).ToList();
+        }
+
+        private static bool IsChosen(ComboBox changed, ComboBox box, string value)
+        {
+            string choice = box.SelectedItem as string;
+            return box == changed || string.IsNullOrEmpty(choice) || choice == value;
         }
 
         private void UpdateFilterComboBoxes()

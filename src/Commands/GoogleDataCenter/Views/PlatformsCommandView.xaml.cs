@@ -82,9 +82,10 @@ namespace BrataVan.Commands.GoogleDataCenter.Views
         private void Filter_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var comboBox = sender as ComboBox;
-            // A null selection (set by reset, or when ItemsSource is replaced) is not equal to "",
-            // so it is passed to the Where below and filters on a null value.
+            // A null selection (set by reset, or when ItemsSource is replaced) is no choice, so it
+            // changes no filter.
             var filterText = comboBox.SelectedItem as string;
+            if (filterText == null) return;
 
             if (comboBox.Name == "cmbLevelFilter")
             {
