@@ -394,8 +394,8 @@ public static class ElementUtilsPlatforms
 
                             // конвертуємо у метри
                             var element_sh = UnitUtils.ConvertFromInternalUnits(internalValue, UnitTypeId.Meters);
-                            // Weighed per metre, as the length above is.
 
+                            // Weighed per metre, as the length above is.
                             weightInElement = Math.Round(targetElement.WeightKgPerUnit * element_sh, 2);
                             projVal = weightInElement;
                             return projVal;
