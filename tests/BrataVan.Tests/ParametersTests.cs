@@ -48,6 +48,8 @@ namespace BrataVan.Tests
             element.Geometry = new GeometryElement(new GeometryObject[] { new Solid { Volume = 3 }, new GeometryInstance(symbolGeometry) });
 
             Assert.Equal(5, GetVolume.GetElementVolumeFromGeometry(element), 6);
+            // A family without a host volume parameter gives its geometry's volume.
+            Assert.Equal(5 * Foot * Foot * Foot, GetVolume.GetVolumeComputed(element), 6);
         }
 
         [Theory]
@@ -100,22 +102,32 @@ namespace BrataVan.Tests
             Assert.Equal("45262210-6", GetCpvCode.GetParameterValueTypeOrInstance(wall, guid));
             instanceCode.Set("  ");
             Assert.Equal("45262311-4", GetCpvCode.GetParameterValueTypeOrInstance(wall, guid));
+
+            wall.AddParameter(new Parameter("CPV.Material.Code(AllplanAttributes)", StorageType.String, "44111000-1"));
+            wall.AddParameter(new Parameter("CPV_Code", StorageType.String, "44212000-5"));
+            Assert.Equal("44111000-1", GetCpvCode.GetParameterFromALLPLAN(wall, null));
+            Assert.Equal("44212000-5", GetCpvCode.GetParameterFromALLPLAN(wall, "CPV_Code"));
         }
 #pragma warning restore CS0612
 
         [Fact]
-        public void WallLevelIsItsTopConstraintElseItsBaseLevel()
+        public void ElementLevelIsItsBaseLevel()
         {
             var model = new TestModel();
             var level1 = model.Add(new Level { Name = "Level 1", Elevation = 0 });
             var level2 = model.Add(new Level { Name = "Level 2", Elevation = 10 });
             var wall = model.Add(new Wall { LevelId = level1.Id }, BuiltInCategory.OST_Walls);
+            wall.AddParameter(TestModel.Id(BuiltInParameter.WALL_BASE_CONSTRAINT, level1.Id));
             wall.AddParameter(TestModel.Id(BuiltInParameter.WALL_HEIGHT_TYPE, level2.Id));
 
-            Assert.Equal("Level 2", GetLevel.GetLevelNameFromElement(wall));
+            Assert.Equal("Level 1", GetLevel.GetLevelNameFromElement(wall));
             var unconnected = model.Add(new Wall { LevelId = level1.Id }, BuiltInCategory.OST_Walls);
             unconnected.AddParameter(TestModel.Id(BuiltInParameter.WALL_HEIGHT_TYPE, ElementId.InvalidElementId));
             Assert.Equal("Level 1", GetLevel.GetLevelNameFromElement(unconnected));
+            // A base offset is no level name.
+            var family = model.Add(new FamilyInstance { LevelId = level2.Id }, BuiltInCategory.OST_GenericModel);
+            family.AddParameter(TestModel.Number(BuiltInParameter.WALL_BASE_OFFSET, 1.5));
+            Assert.Equal("Level 2", GetLevel.GetLevelNameFromElement(family));
         }
 
         [Fact]
@@ -156,6 +168,7 @@ namespace BrataVan.Tests
             Assert.Equal(400, GetUnit.GetMaterialPerUnitFromClassifier(wall, brick));
             Settings.Default.FamilyParameterName = "Comments";
             Assert.Equal(1, GetUnit.GetMaterialPerUnitFromClassifier(wall, brick));
+            Assert.Equal(1, GetUnit.GetMaterialPerUnitFromClassifier(wall, null));
         }
 #pragma warning restore CS0612
 
@@ -185,6 +198,27 @@ namespace BrataVan.Tests
 
             Assert.Equal("B-12", GetMark.GetElementMark(beam));
             Assert.Equal("B-12", GetMark.GetElementMark(rebar));
+            var shape = model.Add(new DirectShape(), BuiltInCategory.OST_GenericModel);
+            Assert.Equal("", GetMark.GetElementMark(shape));
+        }
+
+        [Fact]
+        public void MissingUkrainianDescriptionGivesEmptyText()
+        {
+            Settings.Default.ClassifierLanguage = "Українська";
+            try
+            {
+                Settings.Default.ClassifierSource = "Reserve Offline";
+                Assert.Equal("", GetDescription.ClassifierLanguage(new ModelCpvClassifier { DescriptionEN = "Brick" }));
+                Settings.Default.ClassifierSource = "Online";
+                Assert.Equal("", GetDescription.ClassifierLanguage(new ModelCpvClassifier { DescriptionEN = "Brick" }));
+                Assert.Equal("", GetDescription.ClassifierLanguageDescriptionForRelatedMaterial(new ModelCpvClassifier.MaterialsForService()));
+            }
+            finally
+            {
+                Settings.Default.ClassifierLanguage = "English";
+                Settings.Default.ClassifierSource = "Online";
+            }
         }
     }
 }

@@ -177,9 +177,9 @@ namespace BrataVan.Services.Parameters
                         if (RebarType != null)
                         {
                             string typeClassificationCode = RebarType.get_Parameter(cpvGuidParameters)?.AsString();
-                            // Unlike the other branches, an empty string on the rebar type is
-                            // returned as-is and stops the fallback to Uniformat.
-                            if (typeClassificationCode != null)
+                            // An empty string on the rebar type falls through to Uniformat, as in
+                            // the other branches.
+                            if (!String.IsNullOrEmpty(typeClassificationCode))
                             {
                                 return typeClassificationCode;
                             }
@@ -298,12 +298,12 @@ namespace BrataVan.Services.Parameters
         {
             if (parameter == null)
             {
-                // Runs only when parameter is null; any non-null argument returns the hint without
-                // reading the element.
-                return GetParameterValueGuidOrUniformatCode(element, "CPV.Material.Code(AllplanAttributes)");
+                // The parameter is read by name; without one the material code attribute is read.
+                parameter = "CPV.Material.Code(AllplanAttributes)";
             }
             
-            return "Add CPV code!";
+            string value = element.LookupParameter(parameter)?.AsString();
+            return !string.IsNullOrEmpty(value) ? value : "Add CPV code!";
         }
 
         /// <summary>

@@ -68,21 +68,22 @@ namespace BrataVan.Services.Parameters
                 {
                     // Re-encodes text that was read with the wrong code page: the bytes in
                     // Encoding.Default are decoded again as UTF-8. On .NET 8 Encoding.Default is
-                    // UTF-8, so here the round trip leaves the text unchanged.
-                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(classifierElement.DescriptionUA));
+                    // UTF-8, so here the round trip leaves the text unchanged. A missing
+                    // description gives "".
+                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(classifierElement.DescriptionUA ?? string.Empty));
                 }
                 else if (Properties.Settings.Default.ClassifierSource == "Reserve Online")
                 {
-                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(classifierElement.DescriptionUA));
+                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(classifierElement.DescriptionUA ?? string.Empty));
                 }
                 
                 // Локальный классификатор (возможно, кракозябры)
                 string descriptionUA = classifierElement.DescriptionUA;
                 // Text containing Ð is treated as UTF-8 bytes that were decoded as a single-byte
-                // code page. A null DescriptionUA throws here, unlike in the method below.
-                if (descriptionUA.Contains("Ð"))
+                // code page. A null DescriptionUA gives "", as in the method below.
+                if (descriptionUA == null || descriptionUA.Contains("Ð"))
                 {
-                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(classifierElement.DescriptionUA));
+                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(descriptionUA ?? string.Empty));
                 }
                 return descriptionUA;
             }
@@ -114,7 +115,7 @@ namespace BrataVan.Services.Parameters
                 if (Properties.Settings.Default.ClassifierSource == "Online" ||
                     Properties.Settings.Default.ClassifierSource == "Reserve Online")
                 {
-                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(descriptionUA));
+                    return Encoding.UTF8.GetString(Encoding.Default.GetBytes(descriptionUA ?? string.Empty));
                 }
 
                 // Локальный классификатор (возможно, кракозябры)

@@ -15,9 +15,9 @@ namespace BrataVan.Services.Parameters
             {
                 Wall wall = element as Wall;
                 Level level = RevitManager.Document.GetElement(wall.LevelId) as Level;
-                // The wall's top-constraint level takes precedence over its base LevelId; the base
-                // level is used only when that parameter has no valid level.
-                Parameter levelParam = wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
+                // The wall's base-constraint level is read first; LevelId is used only when that
+                // parameter has no valid level.
+                Parameter levelParam = wall.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT);
                 if (levelParam != null && levelParam.HasValue)
                 {
                     ElementId Id = levelParam.AsElementId();
@@ -116,8 +116,8 @@ namespace BrataVan.Services.Parameters
                 } 
                 else if (baseOffsetLevelParam != null && !baseOffsetLevelParam.IsReadOnly && baseOffsetLevelParam.HasValue)
                 {
-                    // Returns the base offset's display text, which is a length, not a level name.
-                    levelStringResult = baseOffsetLevelParam.AsValueString();
+                    // A base offset is a length, not a level, so the element's own level is given.
+                    levelStringResult = GetElementLevelName(element);
                 } 
                 else
                 {

@@ -35,9 +35,8 @@ namespace BrataVan.Services.Parameters
                 ElementId hostIdInRebar = rebar.GetHostId();
                 if (hostIdInRebar != ElementId.InvalidElementId)
                 {
-                    // The host lookup has no null check, unlike the RebarInSystem branch, so a
-                    // deleted host throws here.
-                    Parameter param = element.Document.GetElement(hostIdInRebar).get_Parameter(BuiltInParameter.ALL_MODEL_MARK);
+                    // A deleted host gives no parameter, as in the RebarInSystem branch.
+                    Parameter param = element.Document.GetElement(hostIdInRebar)?.get_Parameter(BuiltInParameter.ALL_MODEL_MARK);
                     if (param != null && param.HasValue)
                     {
                         mark = param.AsString();
@@ -67,8 +66,8 @@ namespace BrataVan.Services.Parameters
                     }      
             } else if (element is DirectShape directShape)
             {
-                // DirectShape reads the IfcTag parameter; this throws if the shape lacks it.
-                return element.LookupParameter("IfcTag").AsString();
+                // DirectShape reads the IfcTag parameter; a shape that lacks it gives "".
+                return element.LookupParameter("IfcTag")?.AsString() ?? mark;
             }
             
             return mark;

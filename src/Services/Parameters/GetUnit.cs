@@ -70,13 +70,12 @@ namespace BrataVan.Services.Parameters
                 else if (classifierService == null)
                 {
                     // 1 кг металопрокату
-                    if (cpvItem.Unit == "kg" && cpvItem.ConsumptionPer1m2 >= 0)
+                    if (cpvItem?.Unit == "kg" && cpvItem.ConsumptionPer1m2 >= 0)
                     {
-                        // This branch dereferences cpvItem without a null check, unlike the
-                        // branches above.
+                        // A null cpvItem matches neither unit here and falls back to 1 below.
                         return cpvItem.ConsumptionPer1m2;
                     }
-                    else if (cpvItem.Unit == "pcs" || cpvItem.Unit == "pcs.")
+                    else if (cpvItem?.Unit == "pcs" || cpvItem?.Unit == "pcs.")
                     {
                         string familyParamName = Settings.Default.FamilyParameterName;
                         // The family parameter named in settings decides whether the per-m2 or

@@ -958,11 +958,12 @@ namespace BrataVan.Services.Parameters
             return 0;
         }
         /// <summary>
-        /// This is the computed host volume in m3, converted from cubic feet.
+        /// This is the computed host volume in m3, converted from cubic feet. A family that has no
+        /// host volume (furniture, generic models, stairs) gives its solid geometry's volume.
         /// </summary>
         public static double GetVolumeComputed(Autodesk.Revit.DB.Element element)
         {
-            return element.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED).AsDouble().ConvertToCubicMeters();
+            return element.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED)?.AsDouble().ConvertToCubicMeters() ?? GetElementVolumeFromGeometry(element).ConvertToCubicMeters();
         }
         /// <summary>
         /// The parameter is taken from the FamilySymbol when it has a value there, and from the

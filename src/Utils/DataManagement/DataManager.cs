@@ -16,10 +16,10 @@ namespace BrataVan.Utils.DataManagement
     public class DataManager
     {
         /// <summary>
-        /// Evaluated once, when the type is first used, from the document active at that moment.
-        /// Later document switches or saves do not change it.
+        /// Evaluated on each use from the active document, so a project saved later or another
+        /// project made active gets its own file.
         /// </summary>
-        public static readonly string PATH = GetProjectFolderPath();
+        public static string PATH => GetProjectFolderPath();
         
         public static void SaveSelectedParameters(List<SelectedParameterForFamily> selectedParameters)
         {
@@ -60,9 +60,8 @@ namespace BrataVan.Utils.DataManagement
                 return null;
             }
 
-            // Replace is case-sensitive and swaps every ".rvt" occurrence in the path, not only
-            // the extension.
-            return documentPath.Replace(".rvt", ".json");
+            // Only the extension is changed, whatever its case or kind (.rvt, .RVT, .rfa).
+            return Path.ChangeExtension(documentPath, ".json");
         }
     }
 }
