@@ -326,8 +326,8 @@ namespace BrataVan.Services.Parameters
                     }
                     else if (classifier.Unit == "kg" && classifier.ConsumptionPer1m2 >= 0)
                     {
-                        // A "kg" value here is read from the mapped parameter with no unit
-                        // conversion, as in the category fallback below.
+                        // A "kg" value here is read from the mapped parameter and then converted
+                        // as an area.
                         double value = GetParameterValueFromJson(element, classifier);
                         // Zero is taken to mean that no parameter is mapped yet.
                         if (value == 0)
@@ -335,10 +335,10 @@ namespace BrataVan.Services.Parameters
                             // This call blocks until the picker closes.
                             new SelectСustomParameter(element, classifier).ShowDialog();
                             // The value is read again after the user's choice.
-                            return GetParameterValueFromJson(element, classifier);
+                            return GetParameterValueFromJson(element, classifier).ConvertToSquareMeters();
                         }
-                        // The value is returned as stored.
-                        return value;
+                        // The stored value is returned after the area conversion.
+                        return value.ConvertToSquareMeters();
                     }
                 }
                 // Stairs that are not of type Stairs are matched here by category.
