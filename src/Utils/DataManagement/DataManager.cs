@@ -15,11 +15,27 @@ namespace BrataVan.Utils.DataManagement
     /// </summary>
     public class DataManager
     {
+        private static string _documentPath;
+        private static string _path;
+
         /// <summary>
-        /// Evaluated on each use from the active document, so a project saved later or another
-        /// project made active gets its own file.
+        /// Worked out from the active document on first use, and again whenever the active
+        /// document's path changes, so a project saved later or another project made active gets
+        /// its own file.
         /// </summary>
-        public static string PATH => GetProjectFolderPath();
+        public static string PATH
+        {
+            get
+            {
+                string documentPath = RevitManager.Document.PathName ?? string.Empty;
+                if (_documentPath != documentPath)
+                {
+                    _documentPath = documentPath;
+                    _path = GetProjectFolderPath();
+                }
+                return _path;
+            }
+        }
         
         public static void SaveSelectedParameters(List<SelectedParameterForFamily> selectedParameters)
         {
