@@ -55,7 +55,7 @@ namespace BrataVan.Services.Parameters
                 // Revit keeps HOST_VOLUME_COMPUTED in cubic feet, so it is converted to m3.
                 if (classifier.Unit == "m3") return element.get_Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED).AsDouble().ConvertToCubicMeters();
                 if (classifier.Unit == "m") return element.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsDouble().ConvertToMeters(); //подсчёт длины стен
-                // This can show SelectСustomParameter, so the count may depend on a parameter the
+                // This can show SelectCustomParameter, so the count may depend on a parameter the
                 // user picks and not on the element alone.
                 if (classifier.Unit == "pcs." || classifier.Unit == "pcs") return GetValueFromJsonOrSelectParameter(element, classifier);
                 // Same rule as above: an unmatched unit returns 0 and does not reach the category
@@ -259,7 +259,7 @@ namespace BrataVan.Services.Parameters
                             {
                                 // This call blocks until the picker closes. The chosen parameter
                                 // name is left in Settings.Default.FamilyParameterName.
-                                new SelectСustomParameter(element, classifier).ShowDialog();
+                                new SelectCustomParameter(element, classifier).ShowDialog();
                                 // This reads the value again after the dialog, in case the user
                                 // stored a new mapping.
                                 return GetParameterValueFromJson(element, classifier).ConvertToMeters();
@@ -316,7 +316,7 @@ namespace BrataVan.Services.Parameters
                         if (value == 0)
                         {
                             // This call blocks until the picker closes.
-                            new SelectСustomParameter(element, classifier).ShowDialog();
+                            new SelectCustomParameter(element, classifier).ShowDialog();
                             // The value is read again after the user's choice and converted from
                             // square feet.
                             return GetParameterValueFromJson(element, classifier).ConvertToSquareMeters();
@@ -333,7 +333,7 @@ namespace BrataVan.Services.Parameters
                         if (value == 0)
                         {
                             // This call blocks until the picker closes.
-                            new SelectСustomParameter(element, classifier).ShowDialog();
+                            new SelectCustomParameter(element, classifier).ShowDialog();
                             // The value is read again after the user's choice.
                             return GetParameterValueFromJson(element, classifier).ConvertToSquareMeters();
                         }
@@ -434,7 +434,7 @@ namespace BrataVan.Services.Parameters
                         if (l == 0)
                         {
                             // This call blocks until the picker closes.
-                            new SelectСustomParameter(element, classifier).ShowDialog();
+                            new SelectCustomParameter(element, classifier).ShowDialog();
                             // The value is read again after the user's choice and converted to
                             // meters.
                             return GetParameterValueFromJson(element, classifier).ConvertToMeters();
@@ -531,7 +531,7 @@ namespace BrataVan.Services.Parameters
                         if (value == 0)
                         {
                             // This call blocks until the picker closes.
-                            new SelectСustomParameter(element, classifier).ShowDialog();
+                            new SelectCustomParameter(element, classifier).ShowDialog();
                             // The value is read again after the user's choice.
                             return GetParameterValueFromJson(element, classifier);
                         }
@@ -546,7 +546,7 @@ namespace BrataVan.Services.Parameters
                         if (value == 0)
                         {
                             // This call blocks until the picker closes.
-                            new SelectСustomParameter(element, classifier).ShowDialog();
+                            new SelectCustomParameter(element, classifier).ShowDialog();
                             // The value is read again after the user's choice and converted to m2.
                             return GetParameterValueFromJson(element, classifier).ConvertToSquareMeters();
                         }
@@ -1241,7 +1241,7 @@ namespace BrataVan.Services.Parameters
                 if (matchingParams.Any()) { return matchingParams.First().SelectedParameterName; }
             }
             // After the picker closes, the name the user chose is read from the settings.
-            new SelectСustomParameter(element, cpvClassifier).ShowDialog();
+            new SelectCustomParameter(element, cpvClassifier).ShowDialog();
 
             // This may still be the previous name when the user closes the picker without
             // choosing.
@@ -1280,7 +1280,7 @@ namespace BrataVan.Services.Parameters
                 }
             }
             // This call blocks until the picker closes.
-            new SelectСustomParameter(element, cpvClassifier).ShowDialog();
+            new SelectCustomParameter(element, cpvClassifier).ShowDialog();
 
             // This name comes from the settings, whether the user set it or it is left over.
             string parameterName = Settings.Default.FamilyParameterName;
@@ -1340,7 +1340,7 @@ namespace BrataVan.Services.Parameters
             if (value == 0)
             {
                 // This call blocks until the picker closes.
-                new SelectСustomParameter(element, classifier).ShowDialog();
+                new SelectCustomParameter(element, classifier).ShowDialog();
                 // The value is read again after the user's choice.
                 value = GetParameterValueFromJson(element, classifier);
             }

@@ -10,7 +10,7 @@ using System.Windows.Controls;
 
 namespace BrataVan.Utils.UI;
 
-public partial class SelectСustomParameter : Window
+public partial class SelectCustomParameter : Window
 {
 	public List<SelectedParameterForFamily> SelectedParameters { get; set; }
 
@@ -22,7 +22,7 @@ public partial class SelectСustomParameter : Window
 
 	private ElementParameterService elementParameterService;
 
-	public SelectСustomParameter(Element selectedElement, ModelCpvClassifier cpv)
+	public SelectCustomParameter(Element selectedElement, ModelCpvClassifier cpv)
 	{
 		InitializeComponent();
 
