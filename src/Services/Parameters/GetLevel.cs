@@ -26,7 +26,7 @@ namespace BrataVan.Services.Parameters
                     {
                         if (RevitManager.Document.GetElement(Id) is Level newElement)
                         {
-                            return (newElement as Level)?.Name;
+                            return newElement.Name;
                         }
                     }
                 }
@@ -65,7 +65,7 @@ namespace BrataVan.Services.Parameters
                         {
                             if (RevitManager.Document.GetElement(Id) is Level newElement)
                             {
-                                levelRebarName = (newElement as Level)?.Name;
+                                levelRebarName = newElement.Name;
                             }
                         }
                     }
@@ -81,7 +81,7 @@ namespace BrataVan.Services.Parameters
                             {
                                 if (RevitManager.Document.GetElement(Id) is Level newElement)
                                 {
-                                    levelRebarName = (newElement as Level)?.Name;
+                                    levelRebarName = newElement.Name;
                                 }
                             }
                         }

@@ -566,7 +566,7 @@ namespace BrataVan.Services.Parameters
         {
             // This returns the parent family instance of a nested (shared) component, or null when
             // the element is not a FamilyInstance or has no parent.
-            if (element != null && (element as FamilyInstance) is FamilyInstance familyInstance)
+            if (element != null && element is FamilyInstance familyInstance)
             {
                 // The parent is returned only when it is itself a FamilyInstance.
                 if (familyInstance.SuperComponent is FamilyInstance superComponentFamilyInstance)
@@ -1350,12 +1350,12 @@ namespace BrataVan.Services.Parameters
             var selectedParameter = Settings.Default.FamilyParameterName;
             // This resolves the picked parameter's name to a built-in parameter.
             var builtInParam = ParameterHelper.FindBuiltInParameterByName(element, selectedParameter);
-            if ((BuiltInParameter)builtInParam == BuiltInParameter.HOST_AREA_COMPUTED)
+            if (builtInParam == BuiltInParameter.HOST_AREA_COMPUTED)
             {
                 // This converts the value from square feet to m2.
                 return value.ConvertToSquareMeters();
             }
-            else if ((BuiltInParameter)builtInParam == BuiltInParameter.HOST_VOLUME_COMPUTED)
+            else if (builtInParam == BuiltInParameter.HOST_VOLUME_COMPUTED)
             {
                 // This converts the value from cubic feet to m3.
                 return value.ConvertToCubicMeters();
