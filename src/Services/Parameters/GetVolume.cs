@@ -613,12 +613,12 @@ namespace BrataVan.Services.Parameters
         #endregion
         /// <summary>
         /// This sums the volumes of all positive solids, including the symbol geometry inside
-        /// instances. The result is in cubic feet, despite the name of the variable.
+        /// instances. The result is in cubic feet.
         /// </summary>
         public static double GetElementVolumeFromGeometry(Autodesk.Revit.DB.Element element)
         {
             // The volume is added up in internal units (cubic feet).
-            double volumeMeters = 0;
+            double volume = 0;
 
             // Including non-visible objects and using Fine detail keeps solids that would be
             // hidden at coarser levels or in views.
@@ -641,7 +641,7 @@ namespace BrataVan.Services.Parameters
                 {
                     // Empty or zero-volume solids are skipped.
                     if (solid.Volume > 0)
-                        volumeMeters += solid.Volume;
+                        volume += solid.Volume;
                 }
                 else if (geomObj is GeometryInstance geomInst)
                 {
@@ -653,13 +653,13 @@ namespace BrataVan.Services.Parameters
                         if (symbolGeom is Solid symbolSolid && symbolSolid.Volume > 0)
                         {
                             // This adds to the same running total as the top-level solids.
-                            volumeMeters += symbolSolid.Volume;
+                            volume += symbolSolid.Volume;
                         }
                     }
                 }
             }
             // The total is returned in cubic feet.
-            return volumeMeters;
+            return volume;
         }
         #region Расчет Part
         /// <summary>
