@@ -20,7 +20,7 @@ public class ElementParameterService
         string pieceInWindowsMessage = GetNeedWindowsMessage(cpv.Unit);
 
         var windowTitle = LanguageManager.GetMessageByLanguage("Виберіть параметр", "Select parameter");
-        var descirptionClsfierLanguage = GetDescription.ClassifierLanguage(cpv);
+        var description = GetDescription.ClassifierLanguage(cpv);
 
         var parameters = GetDoubleParameters(element);
         foreach (var parameter in parameters)
@@ -31,7 +31,7 @@ public class ElementParameterService
                 FamilyName = element.Name,
                 ElementInstance = element,
                 NeedCpvUnit = cpv.Unit,
-                NeedCpvDescripton = descirptionClsfierLanguage,
+                NeedCpvDescripton = description,
                 MessageInWindows = pieceInWindowsMessage,
                 WindowTitle = windowTitle,
             });
