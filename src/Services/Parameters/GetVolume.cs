@@ -1164,16 +1164,16 @@ namespace BrataVan.Services.Parameters
 
             // 2πr / 4 is a quarter circumference. Example: r = 0.5 + 0.3/2 = 0.65 gives about
             // 1.02.
-            double widthCableTrayElbow = (((chainLenghtValue + widthCableTrayFiting / 2) * 2) * Math.PI) / 4;
+            double lengthCableTrayElbow = (((chainLenghtValue + widthCableTrayFiting / 2) * 2) * Math.PI) / 4;
 
             // This is twice the offset or radius.
-            double widthCableTrayTee = chainOffset1Value * 2;
+            double lengthCableTrayTee = chainOffset1Value * 2;
 
             // The two parts are added, still in feet.
-            double widthCableTray = widthCableTrayElbow + widthCableTrayTee;
+            double lengthCableTray = lengthCableTrayElbow + lengthCableTrayTee;
 
             // This converts the length to meters.
-            return (widthCableTray).ConvertToMeters();
+            return (lengthCableTray).ConvertToMeters();
         }
         /// <summary>
         /// Получает значение встроенного параметра Revit.
