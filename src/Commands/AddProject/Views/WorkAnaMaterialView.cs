@@ -260,10 +260,10 @@ namespace BrataVan.Commands.AddProject.Views
                     // Spaces are stripped so the copied code can be pasted as one token.
                     string codeWithoutSpaces = data?.Code?.Replace(" ", "");
 
-                    string messageСopied = LanguageManager.GetMessageByLanguage("Код скопійовано в буфер обміну!", "The code copied to clipboard!");
+                    string messageCopied = LanguageManager.GetMessageByLanguage("Код скопійовано в буфер обміну!", "The code copied to clipboard!");
 
                     Clipboard.SetText(codeWithoutSpaces);
-                    DialogManager.ShowSuccessMessage(this, messageСopied);
+                    DialogManager.ShowSuccessMessage(this, messageCopied);
                 }
             }
         }
