@@ -60,7 +60,7 @@ namespace BrataVan.Commands.AddProject.Models
                         string? idWorkFromSheduling = workGroup.FirstOrDefault()?.IdDB;
                         // Volume is the sum of each element's VolumePerUnit; e.g. three elements
                         // at 2.5 give 7.5.
-                        double noritions = workGroup.Sum(vol => vol.VolumePerUnit);
+                        double workVolume = workGroup.Sum(vol => vol.VolumePerUnit);
                         string? description = GetDescription.ClassifierLanguage(workItem);
                         double price = GetPrice.CurrentCurrency(workItem);
 
@@ -73,18 +73,18 @@ namespace BrataVan.Commands.AddProject.Models
                             Code = workItem.Code,
                             Description = description,
                             Unit = workItem.Unit,
-                            Volume = noritions,
+                            Volume = workVolume,
                             VolumePerUnit = 1,
                             PricePerUnit = price,
-                            Total = Math.Round(noritions * price, 2),
-                            TotalWorks = Math.Round(noritions * price, 2),
+                            Total = Math.Round(workVolume * price, 2),
+                            TotalWorks = Math.Round(workVolume * price, 2),
                             MainRow = true
                         };
 
                         items.Add(work);
 
                         // Add Materials from Works
-                        double GetTotalMaterial = 0;
+                        double totalMaterial = 0;
 
                         // Material rows are added only when the MainMaterials setting is on;
                         // otherwise the work row keeps a material total of 0.
@@ -92,13 +92,13 @@ namespace BrataVan.Commands.AddProject.Models
                         {
                             // Within one work, elements are grouped again by material code, so one
                             // material row covers every element sharing that code.
-                            var materialGroups = workGroup.GroupBy(materialCode => GetCpvCode.GetParameterValueTypeOrInstance(materialCode.Element, StaticProjectParameters.cpvMaterialCodeGUID))
+                            var materialGroups = workGroup.GroupBy(workElement => GetCpvCode.GetParameterValueTypeOrInstance(workElement.Element, StaticProjectParameters.cpvMaterialCodeGUID))
                                                           .ToList();
 
-                            foreach (var agn in materialGroups)
+                            foreach (var materialGroup in materialGroups)
                             {
                                 ModelCpvClassifier? cpvItemMaterial;
-                                var materialElement = agn.FirstOrDefault()?.Element;
+                                var materialElement = materialGroup.FirstOrDefault()?.Element;
                                 string? materialCode = GetCpvCode.GetParameterValueTypeOrInstance(materialElement, StaticProjectParameters.cpvMaterialCodeGUID);
 
                                 // Groups with no material code, or a code missing from the
@@ -111,8 +111,8 @@ namespace BrataVan.Commands.AddProject.Models
                                     {
                                         string? descriptionMaterialClass = GetDescription.ClassifierLanguage(cpvItemMaterial);
                                         double priceMaterialClass = GetPrice.CurrentCurrency(cpvItemMaterial);
-                                        double volumeMaterial = agn.Sum(material => GetVolume.GetElementVolumePerUnit(material.Element, cpvItemMaterial));
-                                        double materialsPerUnit = GetUnit.GetMaterialPerUnitFromClassifier(agn.FirstOrDefault().Element, cpvItemMaterial);
+                                        double volumeMaterial = materialGroup.Sum(material => GetVolume.GetElementVolumePerUnit(material.Element, cpvItemMaterial));
+                                        double materialsPerUnit = GetUnit.GetMaterialPerUnitFromClassifier(materialGroup.FirstOrDefault().Element, cpvItemMaterial);
 
                                         // The write-off coefficient scales the volume, the per-unit
                                         // use and so the cost: 10 units at 5.00 with coefficient
@@ -123,8 +123,8 @@ namespace BrataVan.Commands.AddProject.Models
                                         {
                                             IdDB = cpvItemMaterial._id,
                                             RowNumber = cpvItemMaterial.RowNumber.ToString(),
-                                            Element = agn.FirstOrDefault()?.Element, // Прохідний параметр - взято лише перший
-                                            Id = agn.Select(e => e.Element.Id).ToList(), // Прохідний параметр - лист
+                                            Element = materialGroup.FirstOrDefault()?.Element, // Прохідний параметр - взято лише перший
+                                            Id = materialGroup.Select(e => e.Element.Id).ToList(), // Прохідний параметр - лист
                                             Code = cpvItemMaterial.Code,
                                             Description = "  " + descriptionMaterialClass,
                                             Unit = cpvItemMaterial.Unit,
@@ -139,7 +139,7 @@ namespace BrataVan.Commands.AddProject.Models
                                         // items is appended in order.
                                         items.Add(childItem);
 
-                                        GetTotalMaterial += childItem.Total;
+                                        totalMaterial += childItem.Total;
                                     }
                                 }
                             }
@@ -147,8 +147,8 @@ namespace BrataVan.Commands.AddProject.Models
 
                         // The work row is already in items, so these totals land on that same row
                         // object.
-                        work.TotalMaterials = GetTotalMaterial;
-                        work.TotalCostWorkAndMaterials = work.Total + GetTotalMaterial;
+                        work.TotalMaterials = totalMaterial;
+                        work.TotalCostWorkAndMaterials = work.Total + totalMaterial;
                     }
                 }
             }
