@@ -108,9 +108,9 @@ namespace BrataVan.Commands.AddProject.Views
             // the grid.
             List<Element> revitElements = FilterMulticategory.GetElementsFromMulticategories(StaticProjectParameters.cpvWorkCodeGUID);
             ModelElementJson directoryWorksService = new ClassifierDataService().GetClassifierService();
-            ModelElementJson directoryWorksComparer = new ClassifierDataService().GetClassifierMaterial();
+            ModelElementJson directoryMaterials = new ClassifierDataService().GetClassifierMaterial();
 
-            List<ModelWorkAndMaterial> modelWorkAndMaterials = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(ElementUtilsService.GetAllElements(revitElements, directoryWorksService, directoryWorksComparer), new ModelElementJson { data = directoryWorksService.data.Concat(directoryWorksComparer.data).ToList() });
+            List<ModelWorkAndMaterial> modelWorkAndMaterials = ElementWorkAnaMaterialModel.GetAllWorkAndMaterials(ElementUtilsService.GetAllElements(revitElements, directoryWorksService, directoryMaterials), new ModelElementJson { data = directoryWorksService.data.Concat(directoryMaterials.data).ToList() });
 
             foreach (var item in modelWorkAndMaterials)
 			{
