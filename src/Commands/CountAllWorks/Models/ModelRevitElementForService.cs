@@ -65,10 +65,10 @@ namespace BrataVan.Commands.CountAllWorks.Models
 
             foreach (var element in elements)
             {
-                var materialCode = GetCpvCode.GetParameterValueTypeOrInstance(element, StaticProjectParameters.cpvWorkCodeGUID);
+                var workCode = GetCpvCode.GetParameterValueTypeOrInstance(element, StaticProjectParameters.cpvWorkCodeGUID);
                 // Elements whose code is "*" are skipped in both modes and never appear in the
                 // result, not even as unmatched rows.
-                if (materialCode == "*") continue;
+                if (workCode == "*") continue;
 
                 var markMaterial = GetMark.GetElementMark(element);
                 var defaultDescription = LanguageManager.GetMessageByLanguage(
@@ -85,8 +85,8 @@ namespace BrataVan.Commands.CountAllWorks.Models
                 {
                     // Find returns the first row with this code, so duplicate codes in a
                     // classifier beyond the first are ignored.
-                    var budgetMatch = classifierBudget?.data.Find(e => e.Code == materialCode);
-                    var serviceMatch = classifierService.data.Find(e => e.Code == materialCode);
+                    var budgetMatch = classifierBudget?.data.Find(e => e.Code == workCode);
+                    var serviceMatch = classifierService.data.Find(e => e.Code == workCode);
 
                     // Compares codes only, so it is false whenever both matches exist, since both
                     // were found by the same code; it is true when just one side matched and also
@@ -216,7 +216,7 @@ namespace BrataVan.Commands.CountAllWorks.Models
                 }
                 else
                 {
-                    var serviceMatch = classifierService.data.Find(e => e.Code == materialCode);
+                    var serviceMatch = classifierService.data.Find(e => e.Code == workCode);
 
                     // Unmatched elements still get a row with the code as read, a placeholder
                     // description, unit "-" and zeros, and Materials left null, so consumers must
@@ -227,7 +227,7 @@ namespace BrataVan.Commands.CountAllWorks.Models
                         {
                             Element = element,
                             Id = element.Id.IntegerValue,
-                            Code = materialCode,
+                            Code = workCode,
                             Category = element.Category.Name,
                             Name = element.Name,
                             Mark = markMaterial,
