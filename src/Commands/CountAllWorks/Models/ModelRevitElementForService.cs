@@ -99,10 +99,10 @@ namespace BrataVan.Commands.CountAllWorks.Models
                         var elementPerUnit = Math.Round(GetVolume.GetElementVolumePerUnit(element, budgetMatch), 3);
                         // Price is fixed at zero here, so costPerUnit is always 0 for budget rows;
                         // only linked materials carry a price.
-                        int currency = 0;
+                        int pricePerUnit = 0;
                         // Volume is rounded to 3 places first and cost to 2, e.g. 1.23456 becomes
                         // 1.235 and times 10.5 gives 12.9675, which rounds to 12.97.
-                        var costPerUnit = Math.Round(elementPerUnit * currency, 2);
+                        var costPerUnit = Math.Round(elementPerUnit * pricePerUnit, 2);
 
                         var elemRevit = new ModelRevitElementForService
                         {
@@ -118,7 +118,7 @@ namespace BrataVan.Commands.CountAllWorks.Models
                             Mark = markMaterial,
                             Level = classLevel,
                             VolumePerUnit = elementPerUnit,
-                            PricePerUnit = currency,
+                            PricePerUnit = pricePerUnit,
                             Cost = costPerUnit,
                             Materials = new List<AdditionalMaterial>()
                         };
@@ -157,8 +157,8 @@ namespace BrataVan.Commands.CountAllWorks.Models
                     {
                         var classDescription = GetDescription.ClassifierLanguage(serviceMatch);
                         var elementPerUnit = Math.Round(GetVolume.GetElementVolumePerUnit(element, serviceMatch), 3);
-                        var currency = GetPrice.CurrentCurrency(serviceMatch);
-                        var costPerUnit = Math.Round(elementPerUnit * currency, 2);
+                        var pricePerUnit = GetPrice.CurrentCurrency(serviceMatch);
+                        var costPerUnit = Math.Round(elementPerUnit * pricePerUnit, 2);
 
                         var elemRevit = new ModelRevitElementForService
                         {
@@ -174,7 +174,7 @@ namespace BrataVan.Commands.CountAllWorks.Models
                             Mark = markMaterial,
                             Level = classLevel,
                             VolumePerUnit = elementPerUnit,
-                            PricePerUnit = currency,
+                            PricePerUnit = pricePerUnit,
                             Cost = costPerUnit,
                             Materials = new List<AdditionalMaterial>()
                         };
@@ -246,8 +246,8 @@ namespace BrataVan.Commands.CountAllWorks.Models
                     {
                         var classDescription = GetDescription.ClassifierLanguage(serviceMatch);
                         var elementPerUnit = Math.Round(GetVolume.GetElementVolumePerUnit(element, serviceMatch), 3);
-                        var currency = GetPrice.CurrentCurrency(serviceMatch);
-                        var costPerUnit = Math.Round(elementPerUnit * currency, 2);
+                        var pricePerUnit = GetPrice.CurrentCurrency(serviceMatch);
+                        var costPerUnit = Math.Round(elementPerUnit * pricePerUnit, 2);
 
                         var elemRevit = new ModelRevitElementForService
                         {
@@ -263,7 +263,7 @@ namespace BrataVan.Commands.CountAllWorks.Models
                             Mark = markMaterial,
                             Level = classLevel,
                             VolumePerUnit = elementPerUnit,
-                            PricePerUnit = currency,
+                            PricePerUnit = pricePerUnit,
                             Cost = costPerUnit,
                             Materials = new List<AdditionalMaterial>()
                         };
