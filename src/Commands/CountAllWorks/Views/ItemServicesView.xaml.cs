@@ -297,61 +297,49 @@ namespace BrataVan.Commands.CountAllWorks.Views
         {
             // Only rows whose Unit is exactly "t" count here, with no case folding and no
             // conversion from kg. Units other than t, kg, m3, m2 and m appear in no quantity box.
-            decimal totalT = (decimal)filteredElements
+            return (decimal)filteredElements
                 .Where(element => element.Unit == "t")
                 .Sum(element => element.VolumePerUnit);
-
-            return totalT;
         }
 
         private decimal CalculateTotalKg()
         {
-            decimal totalKg = (decimal)filteredElements
+            return (decimal)filteredElements
                 .Where(element => element.Unit == "kg")
                 .Sum(element => element.VolumePerUnit);
-
-            return totalKg;
         }
 
         private decimal CalculateTotal_m3()
         {
-            decimal total_m3 = (decimal)filteredElements
+            return (decimal)filteredElements
                 .Where(element => element.Unit == "m3")
                 .Sum(element => element.VolumePerUnit);
-
-            return total_m3;
         }
 
         private decimal CalculateTotal_m2()
         {
-            decimal total_m2 = (decimal)filteredElements
+            return (decimal)filteredElements
                 .Where(element => element.Unit == "m2")
                 .Sum(element => element.VolumePerUnit);
-
-            return total_m2;
         }
 
         private decimal CalculateTotal_m()
         {
-            decimal total_m = (decimal)filteredElements
+            return (decimal)filteredElements
                 .Where(element => element.Unit == "m")
                 .Sum(element => element.VolumePerUnit);
-
-            return total_m;
         }
 
         private decimal CalculateTotalCost()
         {
-            decimal totalCost = (decimal)filteredElements.Sum(element => element.Cost);
-            return totalCost;
+            return (decimal)filteredElements.Sum(element => element.Cost);
         }
 
         private decimal CalculateTotalItems()
         {
             // Item count is the number of filtered rows, so one element with several services
             // counts more than once.
-            decimal totalItems = Convert.ToDecimal(filteredElements.Count());
-            return totalItems;
+            return Convert.ToDecimal(filteredElements.Count());
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)
