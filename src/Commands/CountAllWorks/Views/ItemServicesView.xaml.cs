@@ -85,7 +85,7 @@ namespace BrataVan.Commands.CountAllWorks.Views
 
             // Cost covers every filtered row whatever its unit, while each quantity box below sums
             // only rows of one exact unit string.
-            decimal totalCost = (decimal)CalculateTotalCost();
+            decimal totalCost = CalculateTotalCost();
             txtTotalCost.Text = totalCost.ToString("N2") + " " + CurrencyText;
 
             decimal totalItems = CalculateTotalItems();
