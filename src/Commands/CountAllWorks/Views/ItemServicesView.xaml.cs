@@ -36,8 +36,7 @@ namespace BrataVan.Commands.CountAllWorks.Views
             // the Excel export.
             string tittle = "LIST OF SERVICES     ";
             string doc = System.IO.Path.GetFileName(RevitManager.Document.PathName).Replace(".rvt", "");
-            string tt = (tittle + doc + "     " + DateTime.Now.ToString("yyyy-MM-dd")).Replace(" ", "_");
-            WindowTitle = tt;
+            WindowTitle = (tittle + doc + "     " + DateTime.Now.ToString("yyyy-MM-dd")).Replace(" ", "_");
             // This is set last because the properties raise no change notifications. Bindings read
             // WindowTitle only when the DataContext is assigned, so both values must be ready
             // before this line.
