@@ -105,15 +105,15 @@ namespace BrataVan.Commands.CountAllMaterials
                 using Process currentProcess = Process.GetCurrentProcess();
 
                 // Создание окна подсчета материалов
-                CountAllMaterialsView countAllWorksWindow = new CountAllMaterialsView(result);
+                CountAllMaterialsView countAllMaterialsWindow = new CountAllMaterialsView(result);
 
                 // Закрепление окна в качестве дочернего и отображение
-                WindowInteropHelper windowInteropHelper = new WindowInteropHelper(countAllWorksWindow);
+                WindowInteropHelper windowInteropHelper = new WindowInteropHelper(countAllMaterialsWindow);
                 // Owning the modeless window by the host main window keeps it above the host and
                 // tied to its lifetime; Show rather than ShowDialog returns control to the host at
                 // once.
                 windowInteropHelper.Owner = currentProcess.MainWindowHandle;
-                countAllWorksWindow.Show();
+                countAllMaterialsWindow.Show();
             }
 
             return Result.Succeeded;
