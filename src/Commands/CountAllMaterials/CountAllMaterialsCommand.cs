@@ -53,10 +53,10 @@ namespace BrataVan.Commands.CountAllMaterials
                     // Валидация авторизации в классификаторе
                     if (string.IsNullOrEmpty(Settings.Default.AuthToken))
                     {
-                        var beforeDialog = LanguageManager.GetMessageByLanguage("Вхід не виконано!", "Login failed.");
-                        var titleDialog = LanguageManager.GetMessageByLanguage("Вибачте, токен не активний. Програма буде закрита.",
+                        var title = LanguageManager.GetMessageByLanguage("Вхід не виконано!", "Login failed.");
+                        var text = LanguageManager.GetMessageByLanguage("Вибачте, токен не активний. Програма буде закрита.",
                             "Sorry, the token is not active. The program will be closed.");
-                        TaskDialog.Show(beforeDialog, titleDialog);
+                        TaskDialog.Show(title, text);
                         return Result.Cancelled;
                     }
                 }
@@ -68,8 +68,8 @@ namespace BrataVan.Commands.CountAllMaterials
                 // Проверка на доступность параметра проекта для подсчета
                 if (!GetCpvCode.IsParameterExistsInProject(StaticProjectParameters.cpvMaterialCodeGUID))
                 {
-                    string message2 = LanguageManager.GetMessageByLanguage("Перевірте наявність параметрів в проекті", "Check for parameters in the project");
-                    TaskDialog.Show(LanguageManager.GetMessageByLanguage("Помилка", "Error"), message2);
+                    string text = LanguageManager.GetMessageByLanguage("Перевірте наявність параметрів в проекті", "Check for parameters in the project");
+                    TaskDialog.Show(LanguageManager.GetMessageByLanguage("Помилка", "Error"), text);
                     return Result.Failed;
                 }
 
@@ -80,10 +80,10 @@ namespace BrataVan.Commands.CountAllMaterials
                 // Прерывание действий, если код не найден
                 if (elementsWithCode == null || elementsWithCode.Count == 0)
                 {
-                    string beforeDialog = LanguageManager.GetMessageByLanguage("Помилка з даними", "Data error");
-                    string titleDialog = LanguageManager.GetMessageByLanguage("Щоб виконати дану команду, елементи в моделі повинні бути класифіковані.",
+                    string title = LanguageManager.GetMessageByLanguage("Помилка з даними", "Data error");
+                    string text = LanguageManager.GetMessageByLanguage("Щоб виконати дану команду, елементи в моделі повинні бути класифіковані.",
                         "To run this command, the elements in the model must be classified.");
-                    TaskDialog.Show(beforeDialog, titleDialog);
+                    TaskDialog.Show(title, text);
                     return Result.Failed;
                 }
 
