@@ -51,9 +51,9 @@ internal class CountAllWorksCommand : IExternalCommand
                 if (string.IsNullOrEmpty(Settings.Default.AuthToken))
                 {
                     var title = LanguageManager.GetMessageByLanguage("Вхід не виконано!", "Login failed.");
-                    var message2 = LanguageManager.GetMessageByLanguage("Вибачте, токен не активний. Програма буде закрита.",
+                    var mess = LanguageManager.GetMessageByLanguage("Вибачте, токен не активний. Програма буде закрита.",
                         "Sorry, the token is not active. The program will be closed.");
-                    TaskDialog.Show(title, message2);
+                    TaskDialog.Show(title, mess);
                     return Result.Failed;
                 }
             }
