@@ -54,9 +54,9 @@ namespace BrataVan.Commands.CountAllMaterialAndWork
                     // Перевіряємо чи користувач пройшов авторизацію
                     if (string.IsNullOrEmpty(Properties.Settings.Default.AuthToken))
                     {
-                        string retErrorMessege = LanguageManager.GetMessageByLanguage("Вхід не виконано!", "Login failed.");
-                        string retErrorMessage = LanguageManager.GetMessageByLanguage("Вибачте, токен не активний. Програма буде закрита.", "Sorry, the token is not active. The program will be closed.");
-                        TaskDialog.Show(retErrorMessege, retErrorMessage);
+                        string title = LanguageManager.GetMessageByLanguage("Вхід не виконано!", "Login failed.");
+                        string text = LanguageManager.GetMessageByLanguage("Вибачте, токен не активний. Програма буде закрита.", "Sorry, the token is not active. The program will be closed.");
+                        TaskDialog.Show(title, text);
                         return Result.Cancelled;  // Завершуємо роботу плагіну, якщо авторизація не вдалася
                     }
                 }
@@ -77,8 +77,8 @@ namespace BrataVan.Commands.CountAllMaterialAndWork
                 //перевірка параметрів
                 if (!GetCpvCode.IsParameterExistsInProject(StaticProjectParameters.cpvWorkCodeGUID))
                 {
-                    string retErrorMessege = LanguageManager.GetMessageByLanguage("Перевірте наявність параметрів в проекті", "Check for parameters n the project");
-                    TaskDialog.Show(LanguageManager.GetMessageByLanguage("Помилка", "Error"), retErrorMessege);
+                    string text = LanguageManager.GetMessageByLanguage("Перевірте наявність параметрів в проекті", "Check for parameters n the project");
+                    TaskDialog.Show(LanguageManager.GetMessageByLanguage("Помилка", "Error"), text);
                     return Result.Failed;
                 }
 
@@ -88,9 +88,9 @@ namespace BrataVan.Commands.CountAllMaterialAndWork
                 //Відміна комманди якщо в моделі немає елементів з класифікацією
                 if (classifiedElements == null || classifiedElements.Count == 0)
                 {
-                    string retErrorMessage = LanguageManager.GetMessageByLanguage("Помилка з даними", "Data error");
-                    string retErrorMessege = LanguageManager.GetMessageByLanguage("Щоб виконати дану команду, елементи в моделі повинні бути класифіковані.", "To run this command, the elements in the model must be classified.");
-                    TaskDialog.Show(retErrorMessage, retErrorMessege);
+                    string title = LanguageManager.GetMessageByLanguage("Помилка з даними", "Data error");
+                    string text = LanguageManager.GetMessageByLanguage("Щоб виконати дану команду, елементи в моделі повинні бути класифіковані.", "To run this command, the elements in the model must be classified.");
+                    TaskDialog.Show(title, text);
                     return Result.Failed;
                 }
 
