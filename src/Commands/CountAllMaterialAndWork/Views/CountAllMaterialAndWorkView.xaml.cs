@@ -200,8 +200,8 @@ namespace BrataVan.Commands.CountAllMaterialAndWork.Views
                     // separators.
                     string code = cPvElement.Code.Replace(" ", "");
                     Clipboard.SetText(code);
-                    string txrRes = LanguageManager.GetMessageByLanguage("Код скопійовано в буфер обміну!", "The code copied to clipboard!");
-                    DialogManager.ShowSuccessMessage(this, txrRes);
+                    string message = LanguageManager.GetMessageByLanguage("Код скопійовано в буфер обміну!", "The code copied to clipboard!");
+                    DialogManager.ShowSuccessMessage(this, message);
                 }
             }
         }
