@@ -214,19 +214,19 @@ namespace BrataVan.Commands.GoogleDataCenter.Views
             var button = sender as Button;
             var content = button.Content;
 
-            int isnum;
-            // If parsing fails, isnum stays 0, so non-numeric content and an id of 0 both do
+            int elementIdInt;
+            // If parsing fails, elementIdInt stays 0, so non-numeric content and an id of 0 both do
             // nothing.
-            int.TryParse(content?.ToString(), out isnum);
-            if (isnum != 0)
+            int.TryParse(content?.ToString(), out elementIdInt);
+            if (elementIdInt != 0)
             {
-                var typeof_id = RevitManager.Document.GetElement(new ElementId(isnum));
+                var element = RevitManager.Document.GetElement(new ElementId(elementIdInt));
                 // This check skips ids that no longer match any element in the open document
                 // before it changes the selection.
-                if (typeof_id != null)
+                if (element != null)
                 {
                     List<ElementId> ids = new List<ElementId>();
-                    ids.Add(new ElementId(isnum));
+                    ids.Add(new ElementId(elementIdInt));
                     RevitManager.UIDocument.Selection.SetElementIds(ids);
                     // ShowElements is given the same list just used for selection, so the view
                     // zooms to the element the user clicked.
