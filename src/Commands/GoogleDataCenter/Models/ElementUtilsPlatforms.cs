@@ -364,7 +364,7 @@ public static class ElementUtilsPlatforms
                     {
                         // конвертуємо у метри
                         var element_ln = UnitUtils.ConvertFromInternalUnits(lengthParam.Value, UnitTypeId.Meters);
-                        weightInElement = Math.Round((double)(element_ln * targetElement.WeightKgPerUnit), 2);
+                        weightInElement = Math.Round(element_ln * targetElement.WeightKgPerUnit, 2);
 
                         projVal = weightInElement;
                     }
@@ -403,7 +403,7 @@ public static class ElementUtilsPlatforms
                     }
                 }
 
-                return (double)projVal;
+                return projVal;
             }
         }
 
