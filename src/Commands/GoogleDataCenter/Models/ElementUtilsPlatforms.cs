@@ -387,16 +387,16 @@ public static class ElementUtilsPlatforms
                     if (weightInElement == 0)
                     {
                         // беремо параметр довжини елемента BH_Length
-                        var shirina = element.LookupParameter("BH_Length");
-                        if (shirina != null && shirina.HasValue)
+                        var bhLengthParam = element.LookupParameter("BH_Length");
+                        if (bhLengthParam != null && bhLengthParam.HasValue)
                         {
-                            var internalValue = shirina.AsDouble();
+                            var internalValue = bhLengthParam.AsDouble();
 
                             // конвертуємо у метри
-                            var element_sh = UnitUtils.ConvertFromInternalUnits(internalValue, UnitTypeId.Meters);
+                            var bhLength = UnitUtils.ConvertFromInternalUnits(internalValue, UnitTypeId.Meters);
 
                             // Weighed per metre, as the length above is.
-                            weightInElement = Math.Round(targetElement.WeightKgPerUnit * element_sh, 2);
+                            weightInElement = Math.Round(targetElement.WeightKgPerUnit * bhLength, 2);
                             projVal = weightInElement;
                             return projVal;
                         }
