@@ -332,10 +332,10 @@ public static class ElementUtilsPlatforms
                     classifier.data.FirstOrDefault(e => e.Code == materialCodePlatform);
                 if (targetElement != null)
                 {
-                    var woData = targetElement.WeightKgPerUnit;
+                    var weightKgPerUnit = targetElement.WeightKgPerUnit;
                     // WeightKgPerUnit is applied per cubic metre of bar volume here, but per metre
                     // of length for family instances.
-                    return Math.Round(woData * rebarVolume, 2);
+                    return Math.Round(weightKgPerUnit * rebarVolume, 2);
                 }
 
                 // With no classifier match, the loop ends and the method returns 0.
