@@ -343,7 +343,7 @@ public static class ElementUtilsPlatforms
             }
             case FamilyInstance:
             {
-                double projVal = 0;
+                double weight = 0;
                 var materialCodePlatform = GetParameterValueByGUID(element, cpvMaterialCodeGUIDstr);
                 var targetElement =
                     classifier.data.FirstOrDefault(e => e.Code == materialCodePlatform);
@@ -352,7 +352,7 @@ public static class ElementUtilsPlatforms
                     double weightInElement = targetElement.WeightElementT;
                     // Starts from the classifier's fixed element weight; the steps below replace
                     // it only when they can compute a value.
-                    projVal = targetElement.WeightElementT;
+                    weight = targetElement.WeightElementT;
 
                     // якщо параметр є, обчислюємо вагу на основі нього
                     var lengthParam = element
@@ -366,7 +366,7 @@ public static class ElementUtilsPlatforms
                         var element_ln = UnitUtils.ConvertFromInternalUnits(lengthParam.Value, UnitTypeId.Meters);
                         weightInElement = Math.Round(element_ln * targetElement.WeightKgPerUnit, 2);
 
-                        projVal = weightInElement;
+                        weight = weightInElement;
                     }
 
                     // якщо значення нульове, обчислюємо вагу через об'єм
@@ -378,9 +378,9 @@ public static class ElementUtilsPlatforms
                                 UnitTypeId.CubicMeters);
                             weightInElement =
                                 Math.Round(targetElement.MaterialDensity * volumeM3, 2);
-                            projVal = weightInElement;
+                            weight = weightInElement;
                             // A zero volume goes on to the BH_Length fallback below.
-                            if (weightInElement != 0) return projVal;
+                            if (weightInElement != 0) return weight;
                         }
                     }
 
@@ -397,13 +397,13 @@ public static class ElementUtilsPlatforms
 
                             // Weighed per metre, as the length above is.
                             weightInElement = Math.Round(targetElement.WeightKgPerUnit * bhLength, 2);
-                            projVal = weightInElement;
-                            return projVal;
+                            weight = weightInElement;
+                            return weight;
                         }
                     }
                 }
 
-                return projVal;
+                return weight;
             }
         }
 
