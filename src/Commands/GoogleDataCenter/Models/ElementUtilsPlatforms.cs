@@ -76,9 +76,7 @@ public static class ElementUtilsPlatforms
     public static Group GetNameGroupFirst(Element element)
     {
         // Отримуємо групу, якщо елемент є частиною групи
-        var group = RevitManager.Document.GetElement(element.GroupId) as Group;
-
-        return group ?? null;
+        return RevitManager.Document.GetElement(element.GroupId) as Group;
     }
 
     // Додаткова функція для отримання батьківської групи
