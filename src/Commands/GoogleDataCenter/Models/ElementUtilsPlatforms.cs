@@ -49,7 +49,7 @@ public static class ElementUtilsPlatforms
             // 10.004 gives 2.345 * 10.00 = 23.45.
             var elementCost = Math.Round(elementVolume * priceUnit, 2);
             var elementCategory = element.Category.ToString();
-            var elementPhase = GetBuiltInParameter(element, BuiltInParameter.PHASE_CREATED);
+            var elementPhase = GetPhaseName(element, BuiltInParameter.PHASE_CREATED);
             result.Add(new ModelRevitElementWithGroups
             {
                 Element = element,
@@ -108,7 +108,7 @@ public static class ElementUtilsPlatforms
     }
 
     // Метод для отримання назви фази з параметру типу ElementId
-    private static string GetBuiltInParameter(Element element, BuiltInParameter parameter)
+    private static string GetPhaseName(Element element, BuiltInParameter parameter)
     {
         // Отримуємо параметр фази
         var createdPhaseParam = element.get_Parameter(parameter);
