@@ -29,9 +29,9 @@ namespace BrataVan.Commands.GoogleDataCenter
             // RevitManager must hold the command data before any code below reads
             // RevitManager.Document.
             RevitManager.CommandData = commandData;
-            string _jFILE_ClassificationOfMaterialPlatforms = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(GDC_PlathormsCommand).Assembly.Location), "Commands", "GoogleDataCenter", "Data", "ClassificationOfMaterialPlatforms.json");
+            string classificationFilePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(GDC_PlathormsCommand).Assembly.Location), "Commands", "GoogleDataCenter", "Data", "ClassificationOfMaterialPlatforms.json");
             var classifierDataService = new ClassifierDataService();
-            var classifierData = classifierDataService.GetClassifierFromFile(_jFILE_ClassificationOfMaterialPlatforms);
+            var classifierData = classifierDataService.GetClassifierFromFile(classificationFilePath);
 
             // An element qualifies if its own material code parameter has a string value, or if
             // any nested sub-component of a FamilyInstance has one; an empty string still counts
