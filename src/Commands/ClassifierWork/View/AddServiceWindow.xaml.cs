@@ -14,7 +14,7 @@ namespace BrataVan.Commands.ClassifierWork.View
     {
         private readonly ClassifierWorkElements _parentItem;
 
-        public event EventHandler<ClassifierWorkElements> MaterialAdded;
+        public event EventHandler<ClassifierWorkElements> ServiceAdded;
 
         public AddServiceWindow(ClassifierWorkElements parentItem)
         {
@@ -62,7 +62,7 @@ namespace BrataVan.Commands.ClassifierWork.View
 
 
         /// <summary>
-        /// Validates the input, builds the new service under _parentItem, raises MaterialAdded,
+        /// Validates the input, builds the new service under _parentItem, raises ServiceAdded,
         /// then closes; any failed check leaves the window open.
         /// </summary>
         private void AddServiceConfirmButton_Click(object sender, RoutedEventArgs e)
@@ -134,7 +134,7 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (!string.IsNullOrEmpty(CodeTextBox.Text))
                 newClassifierWorkElements.Code = CodeTextBox.Text;
 
-            MaterialAdded?.Invoke(this, newClassifierWorkElements);
+            ServiceAdded?.Invoke(this, newClassifierWorkElements);
             Close();
         }
 

@@ -428,7 +428,7 @@ namespace BrataVan.Commands.ClassifierWork.View
             var newServiceWindow = new AddServiceWindow(parentItem);
             // The server call is awaited before the local tree is touched. If AddNewService
             // throws, the tree and the cache stay unchanged and only a message box is shown.
-            newServiceWindow.MaterialAdded += async (s, newItem) =>
+            newServiceWindow.ServiceAdded += async (s, newItem) =>
             {
                 try
                 {
@@ -501,7 +501,7 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (selectedItem == null) return;
 
             var editServiceWindow = new EditServiceWindow(selectedItem);
-            editServiceWindow.MaterialEdited += async (s, updatedItem) =>
+            editServiceWindow.ServiceEdited += async (s, updatedItem) =>
             {
                 try
                 {

@@ -17,10 +17,9 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         /// <summary>
         /// Receives the edited copy built on confirm, with the _id and ParentElementId of the
-        /// entry it replaces. The name matches EditMaterialWindow, which ClassifierWorkView
-        /// subscribes to in the same way.
+        /// entry it replaces.
         /// </summary>
-        public event EventHandler<ClassifierWorkElements> MaterialEdited;
+        public event EventHandler<ClassifierWorkElements> ServiceEdited;
 
         public EditServiceWindow(ClassifierWorkElements selectedItem)
         {
@@ -92,7 +91,7 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         /// <summary>
         /// Validates the input like EditMaterialWindow, builds a new entry in place of the selected
-        /// one, raises MaterialEdited, then closes; any failed check leaves the window open.
+        /// one, raises ServiceEdited, then closes; any failed check leaves the window open.
         /// </summary>
         private void EditServiceConfirmButton_Click(object sender, RoutedEventArgs e)
         {
@@ -148,12 +147,12 @@ namespace BrataVan.Commands.ClassifierWork.View
             if (!string.IsNullOrEmpty(CodeTextBox.Text))
                 editedItem.Code = CodeTextBox.Text;
 
-            MaterialEdited?.Invoke(this, editedItem);
+            ServiceEdited?.Invoke(this, editedItem);
             Close();
         }
 
         /// <summary>
-        /// Closes without raising MaterialEdited, so the caller sees no change.
+        /// Closes without raising ServiceEdited, so the caller sees no change.
         /// </summary>
         private void EditServiceCancelButton_Click(object sender, RoutedEventArgs e)
         {
