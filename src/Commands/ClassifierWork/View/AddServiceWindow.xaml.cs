@@ -138,7 +138,7 @@ namespace BrataVan.Commands.ClassifierWork.View
             Close();
         }
 
-        private void AddMaterialCancelButton_Click(object sender, RoutedEventArgs e)
+        private void AddServiceCancelButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
