@@ -173,7 +173,6 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                     _materialsCache[string.Empty] = allMainCategories;
                     foreach (var item in allMainCategories)
                     {
-                        var currency = item.Currency;
                         item.Price = item.Price;
                     }
 
@@ -319,7 +318,6 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                     var idMaterialParameter = element.get_Parameter(StaticProjectParameters.cpvMaterialIdGUID);
                     var codeMaterialParameter = element.get_Parameter(StaticProjectParameters.cpvMaterialCodeGUID);
                     var descriptionMaterialParameter = element.get_Parameter(StaticProjectParameters.cpvMaterialDescriptionGUID);
-                    var idValueClassifier = classifierMaterialElement._id;
                     if (idMaterialParameter == null)
                     {
                         errorEmptyParameterInElementMessages.Add(LanguageManager.GetMessageByLanguage("Параметр \"CPV.Material.Id\" відсутній у елемента.", "Parameter \"CPV.Material.Id\" is missing in the element."));

@@ -85,7 +85,6 @@ namespace BrataVan.Commands.ClassifierOnline.View
 
         private void CopyCode_Click(object sender, RoutedEventArgs e)
         {
-            var btn = sender as Button;
             // Content is bound to the row's Code, so the copied text is exactly what is shown.
             // Empty content copies nothing and shows no message.
             var text = (sender as Button)?.Content?.ToString();
@@ -101,7 +100,6 @@ namespace BrataVan.Commands.ClassifierOnline.View
 
         private void CopyDescription_Click(object sender, RoutedEventArgs e)
         {
-            var btn = sender as Button;
             // Content is bound to the row's Description; empty content copies nothing and shows no
             // message.
             var text = (sender as Button)?.Content?.ToString();

@@ -205,8 +205,7 @@ namespace BrataVan.Commands.ClassifierWork.View
             string authToken = Settings.Default.AuthToken;
             try
             {
-                var mainCategories = await _service.GetMainCategoriesOfServices(authToken);
-                var allMainCategories = mainCategories;
+                var allMainCategories = await _service.GetMainCategoriesOfServices(authToken);
 
                 if (allMainCategories != null)
                 {
@@ -370,7 +369,6 @@ namespace BrataVan.Commands.ClassifierWork.View
                     var paramIdWork = element.get_Parameter(StaticProjectParameters.cpvWorkIdGUID);
                     var paramCodeWork = element.get_Parameter(StaticProjectParameters.cpvWorkCodeGUID);
                     var paramDescriptionWork = element.get_Parameter(StaticProjectParameters.cpvWorkDescriptionGUID);
-                    string valueParamId = data._id;
 
                     // Перевірка наявності параметрів
                     if (paramIdWork == null)
