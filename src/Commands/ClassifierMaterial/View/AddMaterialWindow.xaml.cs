@@ -25,7 +25,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
         }
         private async void DescriptionUATextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationENToUACheckBox.IsChecked == true)
+            if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 // This runs on every text change, so each keystroke starts a separate translation
                 // request. A reply for text that has changed since is dropped.
@@ -43,7 +43,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
         }
         private async void DescriptionENTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationUAToENCheckBox.IsChecked == true)
+            if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 Translator translator = new Translator();
                 string sourceText = DescriptionENTextBox.Text;

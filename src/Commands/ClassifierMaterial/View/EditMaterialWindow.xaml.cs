@@ -113,7 +113,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
         /// </summary>
         private async void DescriptionUATextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationENToUACheckBox.IsChecked == true)
+            if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 var translator = new Translator();
                 var sourceText = DescriptionUATextBox.Text;
@@ -132,7 +132,7 @@ namespace BrataVan.Commands.ClassifierMaterial.View
 
         private async void DescriptionENTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationUAToENCheckBox.IsChecked == true)
+            if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 var translator = new Translator();
                 var sourceText = DescriptionENTextBox.Text;

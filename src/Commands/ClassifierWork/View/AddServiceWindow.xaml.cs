@@ -25,7 +25,7 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         private async void DescriptionUATextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationENToUACheckBox.IsChecked == true)
+            if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 // Each keystroke starts its own translation request, so replies can come back out
                 // of order; a reply for text that has changed since is dropped.
@@ -44,9 +44,9 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         private async void DescriptionENTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The UA→EN checkbox controls the EN→UA direction, and the reverse holds for the other
+            // The EN→UA checkbox controls the EN→UA direction, and the reverse holds for the other
             // box, so each checkbox sits above the box it fills.
-            if (EnableTranslationUAToENCheckBox.IsChecked == true)
+            if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 Translator translatorEnToUk = new();
                 var sourceText = DescriptionENTextBox.Text;

@@ -59,7 +59,7 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         private async void DescriptionUATextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationENToUACheckBox.IsChecked == true)
+            if (EnableTranslationUAToENCheckBox.IsChecked == true)
             {
                 Translator translatorUkToEn = new();
                 var sourceText = DescriptionUATextBox.Text;
@@ -76,7 +76,7 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         private async void DescriptionENTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (EnableTranslationUAToENCheckBox.IsChecked == true)
+            if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 Translator translatorEnToUk = new();
                 var sourceText = DescriptionENTextBox.Text;
