@@ -17,8 +17,8 @@ namespace BrataVan.Commands.ClassifierOnline.View
     /// </summary>
     public partial class ClassifierServiceView : Window
     {
-        public List<ClassifierServiceItem> MaterialItems { get; set; }  // Список послуг
-        private ICollectionView MaterialItemsView;                       // Для фільтрації
+        public List<ClassifierServiceItem> ServiceItems { get; set; }  // Список послуг
+        private ICollectionView ServiceItemsView;                       // Для фільтрації
 
         // Тайтл, мова, код тощо
         public string WindowTitle { get; set; }
@@ -26,13 +26,13 @@ namespace BrataVan.Commands.ClassifierOnline.View
         public string SelectedClassifier { get; set; }
         public string MessageForSetParameterButton { get; set; }
 
-        public ClassifierServiceView(List<ClassifierServiceItem> materialItems)
+        public ClassifierServiceView(List<ClassifierServiceItem> serviceItems)
         {
             InitializeComponent();
-            this.MaterialItems = materialItems;
-            // This is the same default view the ListView gets through its MaterialItems binding,
+            this.ServiceItems = serviceItems;
+            // This is the same default view the ListView gets through its ServiceItems binding,
             // so filtering it filters the visible rows.
-            MaterialItemsView = CollectionViewSource.GetDefaultView(MaterialItems);
+            ServiceItemsView = CollectionViewSource.GetDefaultView(ServiceItems);
 
             this.WindowTitle = GetCurentLanguageWindowTitle();
             this.ClassifierLanguage = BrataVan.Properties.Settings.Default.ClassifierLanguage;
@@ -52,9 +52,9 @@ namespace BrataVan.Commands.ClassifierOnline.View
 
         private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            MaterialItemsView.Filter = item =>
+            ServiceItemsView.Filter = item =>
             {
-                var mat = (ClassifierServiceItem)item;
+                var serviceItem = (ClassifierServiceItem)item;
 
                 // Якщо порожній – виводимо все
                 if (string.IsNullOrEmpty(txtSearch.Text))
@@ -67,8 +67,8 @@ namespace BrataVan.Commands.ClassifierOnline.View
                 {
                     // Якщо 'Code' і 'Description' одразу не містять
                     // шуканого рядка token, повертаємо false
-                    if (!mat.Code.ToLower().Contains(token) &&
-                        !mat.Description.ToLower().Contains(token))
+                    if (!serviceItem.Code.ToLower().Contains(token) &&
+                        !serviceItem.Description.ToLower().Contains(token))
                     {
                         return false;
                     }
@@ -114,7 +114,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
             if (sender is GridViewColumnHeader header)
             {
                 string field = header.Tag as string;
-                var view = CollectionViewSource.GetDefaultView(materialListView.ItemsSource);
+                var view = CollectionViewSource.GetDefaultView(serviceListView.ItemsSource);
                 view.SortDescriptions.Clear();
                 view.SortDescriptions.Add(new SortDescription(field, ListSortDirection.Ascending));
             }
@@ -126,7 +126,7 @@ namespace BrataVan.Commands.ClassifierOnline.View
             {
                 // The button sits in a row template, so its DataContext is that row's service
                 // item.
-                var selectedMaterial = (ClassifierServiceItem)((Button)sender).DataContext;
+                var selectedService = (ClassifierServiceItem)((Button)sender).DataContext;
                 ICollection<Autodesk.Revit.DB.ElementId> selectedIdsCollection = RevitManager.UIDocument.Selection.GetElementIds();
                 // Nothing is written or saved when no elements are selected in Revit.
                 if (selectedIdsCollection == null || selectedIdsCollection.Count == 0)
@@ -145,22 +145,22 @@ namespace BrataVan.Commands.ClassifierOnline.View
                 {
                     Autodesk.Revit.DB.Element selectedElement = RevitManager.Document.GetElement(id);
                     int errorsBefore = errors.Count;
-                    var parameterMaterialId = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkIdGUID);
-                    if (parameterMaterialId == null)
+                    var parameterWorkId = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkIdGUID);
+                    if (parameterWorkId == null)
                     {
                         errors.Add(LanguageManager.GetMessageByLanguage(
                             "Параметр \"CPV.Work.Id\" відсутній у елемента.", 
                             "Parameter \"CPV.Work.Id\" is missing in the element."));
                     }
-                    var parameterMaterialCode = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkCodeGUID);
-                    if (parameterMaterialCode == null)
+                    var parameterWorkCode = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkCodeGUID);
+                    if (parameterWorkCode == null)
                     {
                         errors.Add(LanguageManager.GetMessageByLanguage(
                             "Параметр \"CPV.Work.Code\" відсутній у елемента.", 
                             "Parameter \"CPV.Work.Code\" is missing in the element."));
                     }
-                    var parameterMaterialDescription = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkDescriptionGUID);
-                    if (parameterMaterialDescription == null)
+                    var parameterWorkDescription = selectedElement.get_Parameter(StaticProjectParameters.cpvWorkDescriptionGUID);
+                    if (parameterWorkDescription == null)
                     {
                         errors.Add(LanguageManager.GetMessageByLanguage(
                             "Параметр \"CPV.Work.Description\" відсутній у елемента.", 
@@ -171,9 +171,9 @@ namespace BrataVan.Commands.ClassifierOnline.View
                     // never gets only part of the classification.
                     if (errors.Count == errorsBefore)
                     {
-                        Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkIdGUID, selectedMaterial._id);
-                        Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkCodeGUID, selectedMaterial.Code);
-                        Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkDescriptionGUID, selectedMaterial.Description);
+                        Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkIdGUID, selectedService._id);
+                        Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkCodeGUID, selectedService.Code);
+                        Services.Parameters.GetCpvCode.SetParameterValueTypeAndInstance(selectedElement, StaticProjectParameters.cpvWorkDescriptionGUID, selectedService.Description);
                     }
                 }
                 // The document is saved even when some elements reported missing parameters.
