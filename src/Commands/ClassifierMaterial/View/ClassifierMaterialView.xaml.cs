@@ -268,11 +268,11 @@ namespace BrataVan.Commands.ClassifierMaterial.View
         private void CopyDescription_Click(object sender, RoutedEventArgs e)
         {
             var button = sender as Button;
-            var treeViewItem = button?.DataContext as ClassifierMaterialElements;
+            var item = button?.DataContext as ClassifierMaterialElements;
             // Nothing is copied or announced when the row has no displayed description.
-            if (treeViewItem != null && !string.IsNullOrEmpty(treeViewItem.DisplayedDescription))
+            if (item != null && !string.IsNullOrEmpty(item.DisplayedDescription))
             {
-                Clipboard.SetText(treeViewItem.DisplayedDescription);
+                Clipboard.SetText(item.DisplayedDescription);
                 var messageText = LanguageManager.GetMessageByLanguage("Опис скопійовано в буфер обміну!", "The description copied to clipboard!");
                 DialogManager.ShowSuccessMessage(this, messageText);
             }
