@@ -91,14 +91,14 @@ namespace BrataVan.Commands.ClassifierMaterial.View
             }
         }
 
-        private void SetSelectedCurrency(string unit)
+        private void SetSelectedCurrency(string currency)
         {
-            // Проходимо по елементам ComboBox і знаходимо той, що відповідає переданому значенню Unit
+            // Проходимо по елементам ComboBox і знаходимо той, що відповідає переданому значенню Currency
             foreach (var item in CurrencyComboBox.Items)
             {
                 // Same exact-text lookup for the currency; an unknown or empty value leaves the
                 // box with no selection.
-                if (item is ComboBoxItem comboBoxItem && comboBoxItem.Content.ToString() == unit)
+                if (item is ComboBoxItem comboBoxItem && comboBoxItem.Content.ToString() == currency)
                 {
                     CurrencyComboBox.SelectedItem = comboBoxItem;
                     break;
@@ -344,9 +344,9 @@ namespace BrataVan.Commands.ClassifierMaterial.View
                 }
 
                 if (double.TryParse(ValidNamber(ConsumptionCoefficientTextBox.Text), System.Globalization.NumberStyles.Any,
-                    System.Globalization.CultureInfo.InvariantCulture, out double consumption))
+                    System.Globalization.CultureInfo.InvariantCulture, out double consumptionCoefficient))
                 {
-                    newItem.WriteOffCoefficient = consumption;
+                    newItem.WriteOffCoefficient = consumptionCoefficient;
                 }
                 else if (!string.IsNullOrEmpty(ConsumptionCoefficientTextBox.Text))
                 {
