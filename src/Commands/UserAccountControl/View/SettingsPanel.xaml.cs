@@ -313,7 +313,7 @@ namespace BrataVan.Commands.UserAccountControl.View
                 OnPropertyChanged(nameof(BufferOnlineClassifierChecked));
                 _selectedClassifier = value;
                 OnPropertyChanged(nameof(SelectedClassifier));
-                Properties.Settings.Default.ClassifierSource = (string)value;
+                Properties.Settings.Default.ClassifierSource = value;
                 Properties.Settings.Default.Save();
             }
         }
@@ -409,13 +409,13 @@ namespace BrataVan.Commands.UserAccountControl.View
                 Settings.Default.UserEmail = Email;
             Settings.Default.ClassifierLanguage = SelectedLanguage;
             Settings.Default.UserCurrency = SelectedCurrency;
-            Settings.Default.ClassifierSource = (string)SelectedClassifier;
-            Settings.Default.MainMaterials = (bool)MainMaterialsChecked;
-            Settings.Default.AdditionalMaterials = (bool)AdditionalMaterialsChecked;
+            Settings.Default.ClassifierSource = SelectedClassifier;
+            Settings.Default.MainMaterials = MainMaterialsChecked;
+            Settings.Default.AdditionalMaterials = AdditionalMaterialsChecked;
             Settings.Default.UrlClassifierServerServiceFromGoogle = CurrentUrlClassifierServer;
             Settings.Default.CurrencyExchangeRate = CurrencyExchangeRate;
-            Settings.Default.BudgetClassifier = (bool)BudgetClassifierChecked;
-            Settings.Default.ClassifierBufferOnline = (bool)BufferOnlineClassifierChecked;
+            Settings.Default.BudgetClassifier = BudgetClassifierChecked;
+            Settings.Default.ClassifierBufferOnline = BufferOnlineClassifierChecked;
             Settings.Default.Save();
             Close();
         }
