@@ -69,16 +69,16 @@ namespace BrataVan
             var classifierPanel = application.CreateRibbonPanel(GaltarixTabName, PanelClassifier);
             var classMatrButt = new PushButtonData(ClassifierMaterialsButton, ClassifierMaterialsButton, thisAssemblyPath, typeof(Commands.ClassifierMaterial.ClassifierMaterialCommand).FullName)
             {
-                Image = (ImageSource)GetImage("ClassifiersMaterial16.png"),
-                LargeImage = (ImageSource)GetImage("ClassifiersMaterial32.png"),
+                Image = GetImage("ClassifiersMaterial16.png"),
+                LargeImage = GetImage("ClassifiersMaterial32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Класифікація матеріалів у моделі", "Classification of materials in the model")
             };
             classifierPanel.AddItem(classMatrButt);
 
             var classWokrButt = new PushButtonData(ClassifierServicesButton, ClassifierServicesButton, thisAssemblyPath, typeof(Commands.ClassifierService.ClassifierWorkCommand).FullName)
             {
-                Image = (ImageSource)GetImage("ClassifiersServic16.png"),
-                LargeImage = (ImageSource)GetImage("ClassifiersServic32.png"),
+                Image = GetImage("ClassifiersServic16.png"),
+                LargeImage = GetImage("ClassifiersServic32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Класифікація послуг у моделі", "Classification of services in the model")
             };
             classifierPanel.AddItem(classWokrButt);
@@ -87,8 +87,8 @@ namespace BrataVan
 
             var calcMtrs = new PushButtonData(AllMaterialsButtonName, AllMaterialsButtonName, thisAssemblyPath, typeof(Commands.CountAllMaterials.CountAllMaterialsCommand).FullName)
             {
-                Image = (ImageSource)GetImage("AllMaterials16.png"),
-                LargeImage = (ImageSource)GetImage("AllMaterials32.png"),
+                Image = GetImage("AllMaterials16.png"),
+                LargeImage = GetImage("AllMaterials32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Підрахунок класифікованих маттеріалів", "Calculation of classified materials")
             };
 
@@ -107,8 +107,8 @@ namespace BrataVan
 
             var calcWorks = new PushButtonData(AllWorksButtonName, AllWorksButtonName, thisAssemblyPath, typeof(Commands.CountAllWorks.CountAllWorksCommand).FullName)
             {
-                Image = (ImageSource)GetImage("AllWorks16.png"),
-                LargeImage = (ImageSource)GetImage("AllWorks32.png"),
+                Image = GetImage("AllWorks16.png"),
+                LargeImage = GetImage("AllWorks32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Підрахунок класифікованих робіт", "Calculation of classified works")
             };
 
@@ -116,8 +116,8 @@ namespace BrataVan
 
             var calcWorksAndMtrs = new PushButtonData(AllMaterialsAndWorksButtonName, AllMaterialsAndWorksButtonName, thisAssemblyPath, typeof(Commands.CountAllMaterialAndWork.CountAllMaterialsAndWorksCommand).FullName)
             {
-                Image = (ImageSource)GetImage("CountWokrAndMaterial16.png"),
-                LargeImage = (ImageSource)GetImage("CountWokrAndMaterial32.png"),
+                Image = GetImage("CountWokrAndMaterial16.png"),
+                LargeImage = GetImage("CountWokrAndMaterial32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Підрахунок робіт та матеріалів", "Calculation of works and materials")
             };
 
@@ -126,8 +126,8 @@ namespace BrataVan
             var settingsPanel = application.CreateRibbonPanel(GaltarixTabName, PanelProgramSettings);
             var settTest = new PushButtonData(SettinsPanelButtonName, SettinsPanelButtonName, thisAssemblyPath, typeof(Commands.UserAccountControl.UserSettingsCommand).FullName)
             {
-                Image = (ImageSource)GetImage("PanelSettings16.png"),
-                LargeImage = (ImageSource)GetImage("PanelSettings32.png"),
+                Image = GetImage("PanelSettings16.png"),
+                LargeImage = GetImage("PanelSettings32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Налаштування програми", "Program settings")
             };
             settingsPanel.AddItem(settTest);
