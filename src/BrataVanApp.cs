@@ -124,13 +124,13 @@ namespace BrataVan
             calculateElementsPanel.AddItem(calcWorksAndMtrs);
 
             var settingsPanel = application.CreateRibbonPanel(GaltarixTabName, PanelProgramSettings);
-            var settTest = new PushButtonData(SettinsPanelButtonName, SettinsPanelButtonName, thisAssemblyPath, typeof(Commands.UserAccountControl.UserSettingsCommand).FullName)
+            var settingsButton = new PushButtonData(SettinsPanelButtonName, SettinsPanelButtonName, thisAssemblyPath, typeof(Commands.UserAccountControl.UserSettingsCommand).FullName)
             {
                 Image = GetImage("PanelSettings16.png"),
                 LargeImage = GetImage("PanelSettings32.png"),
                 ToolTip = Utils.UI.LanguageManager.GetMessageByLanguage("Налаштування програми", "Program settings")
             };
-            settingsPanel.AddItem(settTest);
+            settingsPanel.AddItem(settingsButton);
             #endregion
         }
         #endregion
