@@ -19,7 +19,7 @@ namespace BrataVan.Commands.UserAccountControl.View
       {
          InitializeComponent();
 
-         SetCheckBoxStates();
+         SetStatusLabels();
 
          WindowTitle = LanguageManager.GetMessageByLanguage(
              "Виберіть файли класифікаторів",
@@ -32,20 +32,20 @@ namespace BrataVan.Commands.UserAccountControl.View
       /// <summary>
       /// Each label reflects one stored path: service, material and budget, in that order.
       /// </summary>
-      private void SetCheckBoxStates()
+      private void SetStatusLabels()
       {
          // Визначення стану файлу для Service
-         SetCheckBoxState(
+         SetStatusLabel(
              ServiceStatusLabel,
              Settings.Default.ClassifierServiceFilePath);
 
          // Визначення стану файлу для Material
-         SetCheckBoxState(
+         SetStatusLabel(
              MaterialStatusLabel,
              Settings.Default.ClassifierMaterialFilePath);
 
          // Визначення стану файлу для Budget
-         SetCheckBoxState(
+         SetStatusLabel(
              BudgetStatusLabel,
              Settings.Default.ClassifierBudgetFilePath);
       }
@@ -54,7 +54,7 @@ namespace BrataVan.Commands.UserAccountControl.View
       /// The label says whether the stored file is there; an empty or missing path counts as not
       /// found.
       /// </summary>
-      private void SetCheckBoxState(TextBlock statusLabel, string filePath)
+      private void SetStatusLabel(TextBlock statusLabel, string filePath)
       {
          if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
          {
@@ -75,7 +75,7 @@ namespace BrataVan.Commands.UserAccountControl.View
             Settings.Default.ClassifierServiceFilePath = filePath;
             Settings.Default.Save();
          }
-         SetCheckBoxState(ServiceStatusLabel, Settings.Default.ClassifierServiceFilePath);
+         SetStatusLabel(ServiceStatusLabel, Settings.Default.ClassifierServiceFilePath);
       }
 
       private void SelectMaterialFile_Click(object sender, RoutedEventArgs e)
@@ -86,7 +86,7 @@ namespace BrataVan.Commands.UserAccountControl.View
             Settings.Default.ClassifierMaterialFilePath = filePath;
             Settings.Default.Save();
          }
-         SetCheckBoxState(MaterialStatusLabel, Settings.Default.ClassifierMaterialFilePath);
+         SetStatusLabel(MaterialStatusLabel, Settings.Default.ClassifierMaterialFilePath);
       }
 
       private void SelectBudgetFile_Click(object sender, RoutedEventArgs e)
@@ -97,7 +97,7 @@ namespace BrataVan.Commands.UserAccountControl.View
             Settings.Default.ClassifierBudgetFilePath = filePath;
             Settings.Default.Save();
          }
-         SetCheckBoxState(BudgetStatusLabel, Settings.Default.ClassifierBudgetFilePath);
+         SetStatusLabel(BudgetStatusLabel, Settings.Default.ClassifierBudgetFilePath);
       }
 
       // Обробник для кнопки Вибрати
