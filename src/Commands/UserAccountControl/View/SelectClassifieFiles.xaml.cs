@@ -69,7 +69,7 @@ namespace BrataVan.Commands.UserAccountControl.View
       // Each button stores the chosen path in its own setting; a cancelled dialog keeps the old one.
       private void SelectServiceFile_Click(object sender, RoutedEventArgs e)
       {
-         string filePath = OfflineClassifier_Click(sender, e);
+         string filePath = PickClassifierFile(sender, e);
          if (filePath != null)
          {
             Settings.Default.ClassifierServiceFilePath = filePath;
@@ -80,7 +80,7 @@ namespace BrataVan.Commands.UserAccountControl.View
 
       private void SelectMaterialFile_Click(object sender, RoutedEventArgs e)
       {
-         string filePath = OfflineClassifier_Click(sender, e);
+         string filePath = PickClassifierFile(sender, e);
          if (filePath != null)
          {
             Settings.Default.ClassifierMaterialFilePath = filePath;
@@ -91,7 +91,7 @@ namespace BrataVan.Commands.UserAccountControl.View
 
       private void SelectBudgetFile_Click(object sender, RoutedEventArgs e)
       {
-         string filePath = OfflineClassifier_Click(sender, e);
+         string filePath = PickClassifierFile(sender, e);
          if (filePath != null)
          {
             Settings.Default.ClassifierBudgetFilePath = filePath;
@@ -111,7 +111,7 @@ namespace BrataVan.Commands.UserAccountControl.View
          Close();
       }
 
-      private string OfflineClassifier_Click(object sender, RoutedEventArgs e)
+      private string PickClassifierFile(object sender, RoutedEventArgs e)
       {
          // Open a file dialog to select the local classifier file
          OpenFileDialog fileDialog = new OpenFileDialog();
