@@ -76,9 +76,6 @@ namespace BrataVan.Commands.UserAccountControl.View
                     // The body is parsed only on a success status. The saved credentials are the
                     // server's name, email and role, plus the password typed into the form.
                     var authResponse = JsonConvert.DeserializeObject<UserResponse>(responseContent);
-                    string token = authResponse?.token;
-                    string email = EmailTextBox.Text;
-                    string password = PasswordBox.Password;
                     UserAuthManager.SaveCredentials(authResponse.user.name, authResponse.user.email, authResponse.user.role, authResponse?.token, PasswordBox.Password);
 
                     // Register_Click checks for true before reloading settings and refreshing the
