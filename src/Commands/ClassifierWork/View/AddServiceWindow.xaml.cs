@@ -44,8 +44,7 @@ namespace BrataVan.Commands.ClassifierWork.View
 
         private async void DescriptionENTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The EN→UA checkbox controls the EN→UA direction, and the reverse holds for the other
-            // box, so each checkbox sits above the box it fills.
+            // Each checkbox enables the direction its name gives and sits above the box it fills.
             if (EnableTranslationENToUACheckBox.IsChecked == true)
             {
                 Translator translatorEnToUk = new();
